@@ -1,0 +1,10 @@
+public enum ActionType
+{
+    BossCall,
+    Stay,
+    Move,
+    Attack,
+    Die,
+	Fight,
+	Wait
+}

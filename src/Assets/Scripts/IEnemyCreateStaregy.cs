@@ -1,0 +1,10 @@
+namespace Assets.Scripts
+{
+    public interface IEnemyCreateStaregy
+    {
+        void CreateIfNeed(float deltaTime);
+
+        void CreateTextUnit();
+
+    }
+}

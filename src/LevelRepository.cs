@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelRepository : MonoBehaviour {
+
+    public GameObject[] Levels;
+}

@@ -1,0 +1,9 @@
+public class NullableFloat
+{
+    public float Value;
+
+    public NullableFloat(float value)
+    {
+        Value = value;
+    }
+}

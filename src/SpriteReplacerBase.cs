@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class SpriteReplacerBase : MonoBehaviour
+{
+    public abstract void ChangeSpriteIfNeed(Unit unit);
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class TargetAnimator : IAddinionalAnimator
+{
+    private Unit _unit;
+
+    public TargetAnimator(Unit unit)
+    {
+        _unit = unit;
+    }
+
+    public void Animate()
+    {
+        foreach (var target in _unit.Targets)
+        {
+            if (_unit.ParticleEffectInstance == null)
+            {
+                _unit.ParticleEffectInstance = Object.Instantiate(_unit.ParticleEffect);
+            }
+
+            var particleEffect = _unit.ParticleEffectInstance;
+            var target1 = target.GetCurrentPosition();
+            particleEffect.transform.position = new Vector2(target1.x, target1.y);
+            particleEffect.Play();
+        }
+    }
+}

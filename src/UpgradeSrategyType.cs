@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class UpgradeSrategyType : MonoBehaviour
+{
+
+  public UpgradeSrategyTypeEnum SrategyType;
+
+}

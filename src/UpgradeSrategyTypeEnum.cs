@@ -1,0 +1,5 @@
+public enum UpgradeSrategyTypeEnum
+{
+    Power,
+    Dexterity
+}
