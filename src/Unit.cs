@@ -47,7 +47,7 @@ public class Unit : MonoBehaviour, ITarget
     public int ClipSize;
     [Space(10)]
     public GameObject WindStartPoint;
-    public ParticleSystem ParticleEffect;
+    public UnityEngine.ParticleSystem ParticleEffect;
 
     [Space(10)]
     public float HealthIncStep;
@@ -132,7 +132,7 @@ public class Unit : MonoBehaviour, ITarget
     public AudioClip[] KickAudios;
 
     [HideInInspector]
-    public ParticleSystem ParticleEffectInstance;
+    public UnityEngine.ParticleSystem ParticleEffectInstance;
     [HideInInspector]
     public Renderer ParticleEffectInstanceRenderer;
     [HideInInspector]

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Scripts.Repository;
-using Stores;
 using UnityEngine.UI;
 
 public class UpgradeSceneController : MonoBehaviour
@@ -68,7 +67,7 @@ public class UpgradeSceneController : MonoBehaviour
 
     public int GetMonety(Race race)
     {
-        return race == Race.Good
+        return race == Race.People
                 ? Repository.GetMoneyGood()
                 : Repository.GetMoneyBad();
     }

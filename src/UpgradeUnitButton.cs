@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.GameObjects;
 using Assets.Scripts.UI;
-using Assets.Scripts.UI.Menu.Panels;
 using Assets.Scripts.UI.Upgrade;
 using UnityEngine.UI;
 

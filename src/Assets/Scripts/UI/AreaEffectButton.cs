@@ -8,8 +8,8 @@ namespace Assets.Scripts.UI
     {
         public Image BackgroundImage;
         public float CooldownTime;
-        public ParticleSystem[] VFXs;
-        private ParticleSystem vfxInstance;
+        public UnityEngine.ParticleSystem[] VFXs;
+        private UnityEngine.ParticleSystem vfxInstance;
         public int Level;
         public GameObject AreaSelector;
         public Image BlockImage;

@@ -7,7 +7,6 @@ using Assets.Scripts.Repository;
 
 namespace Assets.Scripts.UI
 {
-    using Assets.Scripts.GameObjectScripts.BaseEffects;
     using UnityEngine;
 
     public class PlayerRageAreaEffectButton : AreaEffectButton

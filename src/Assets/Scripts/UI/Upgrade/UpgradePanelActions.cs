@@ -1,0 +1,8 @@
+namespace Assets.Scripts.UI.Upgrade
+{
+    public enum UpgradePanelActions
+    {
+        Show,
+        Hide
+    }
+}

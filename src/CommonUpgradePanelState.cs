@@ -1,0 +1,5 @@
+public enum CommonUpgradePanelState
+{
+    Show,
+    Hide
+}
