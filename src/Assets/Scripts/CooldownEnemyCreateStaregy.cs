@@ -15,6 +15,7 @@ namespace Assets.Scripts
         private List<GameObject> _enemies;
         private readonly System.Action BossCallAction;
         private readonly int _gameLevel;
+        private readonly Text _waveNum;
 
         private GameScope _gameScope;
         private List<ITarget> _enemyUnits;
@@ -40,6 +41,7 @@ namespace Assets.Scripts
         public CooldownEnemyCreateStaregy(List<GameObject> enemies, GameScope gameScope, List<ITarget> enemyUnits, System.Action bossCallAction, int gameLevel, Text waveNum)
         {
             _gameLevel = gameLevel;
+            _waveNum = waveNum;
             var currentLevel = gameScope.GetLevels()[_gameLevel].GetComponent<Level>();
             _enemies = currentLevel.UseLocalUnits ? new List<GameObject>(currentLevel.Enemies) : enemies;
             _gameScope = gameScope;
@@ -229,6 +231,10 @@ namespace Assets.Scripts
 
         private void ShowWaveNum()
         {
+            if (_waveNum != null)
+            {
+                _waveNum.text = _wavesNum.ToString();
+            }
         }
         
         private float GetWaveKoef()
