@@ -94,7 +94,7 @@ public static class BattleScene
         gameScope.DoorOpenPoint = global::Build.Obj("DoorOpenPoint", null, -9, -1);
         gameScope.BossPrefab = Boss();
         gameScope.Portal = Engine.Prefab(global::Build.Obj("Portal", null, 15, -1));
-        gameScope.Portal.Animate(global::Build.Controller("State", "0 Portal_open 1 ->Portal_idle GameCanPlay; - Portal_idle 1 loop; 1 Portal_close 1 DestroyGameObject"), false);
+        gameScope.Portal.Animate(global::Build.Controller("State", "- Portal_open 1 ->Portal_idle GameCanPlay; - Portal_idle 1 loop; 1 Portal_close 1 DestroyGameObject"), false);
         gameScope.Portal.Add<PortalController>();
         gameScope.FlagPrefab = Engine.Prefab(global::Build.Obj("Flag"));
         gameScope.ScoreText = scoreText;
