@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using Assets.Scripts;
+using Assets.Scripts.Repository;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +21,28 @@ public static class Play
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", PrefsFile);
     }
 
+    /// <summary>
+    /// Launches the game on a cleared save, after the setup has written what the test needs through
+    /// Repository. Repository keeps unlocked units and level infos in static fields for the whole
+    /// process, so those stay from earlier tests unless the setup overwrites them.
+    /// </summary>
+    public static void Launch(Action setup = null, bool firstStart = false)
+    {
+        PlayerPrefs.DeleteAll();
+        Input.SetMouse(0, 0, false);
+        Time.timeScale = 1;
+        StaticParams.SelectedLevel = null;
+        BattleScene.IsTestMode = false;
+        if (!firstStart)
+        {
+            Repository.FirstStartComplete();
+            Repository.SetIsTutorialComplete();
+        }
+        setup?.Invoke();
+        Debug.Errors.Clear();
+        Host.Start();
+    }
+
     /// <summary>Runs host commands, one a line, and returns what they printed.</summary>
     public static string Do(params string[] commands)
     {
@@ -25,4 +50,12 @@ public static class Play
         foreach (var command in commands) output += Host.Run(command);
         return output;
     }
+
+    public static T Find<T>(string name) where T : Component
+        => Engine.SceneObjects.Where(o => o.name == name || o.name == name + "(Clone)").Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+    public static T Find<T>() where T : Component
+        => Engine.SceneObjects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+    public static void NoErrors() => Assert.Empty(Debug.Errors);
 }
