@@ -39,6 +39,7 @@ public static class Play
             Repository.SetIsTutorialComplete();
         }
         setup?.Invoke();
+        UnityEngine.Random.InitState(7);
         Debug.Errors.Clear();
         Host.Start();
     }
@@ -58,4 +59,21 @@ public static class Play
         => Engine.SceneObjects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
 
     public static void NoErrors() => Assert.Empty(Debug.Errors);
+
+    /// <summary>Opens a battle from the main menu, as the player does with the play and continue buttons.</summary>
+    public static GameScope Battle()
+    {
+        Do("click Play", "wait 1", "click ContinueButton", "wait 1");
+        return Find<GameScope>();
+    }
+
+    /// <summary>Sends swordsmen and archers whenever the score and their charges allow, until the battle ends.</summary>
+    public static void SendArmyUntilTheEnd(int seconds = 300)
+    {
+        for (var t = 0; t < seconds && Find<EndGamePanelController>() == null; t += 3)
+            Do("click CreateSwordsman", "click CreateArcher", "wait 3");
+    }
+
+    public static string Text(string name) => Find<UnityEngine.UI.Text>(name)?.text;
+
 }

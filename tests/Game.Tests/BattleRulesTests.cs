@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using Assets.Scripts;
+using Assets.Scripts.Repository;
+using Assets.Scripts.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BattleRulesTests
+{
+    private class Target : ITarget
+    {
+        public float Health = 100, MaxHealth = 100, Armor, Restored, Deceleration;
+        public Vector2 Position;
+        public void DecreaseCurrentHealth(float damage) => Health -= damage;
+        public void DecreaseArmor(float damage) => Armor -= damage;
+        public float GetCurrentHealth() => Health;
+        public float GetMaxHealth() => MaxHealth;
+        public float GetArmor() => Armor;
+        public Vector2 GetCurrentPosition() => Position;
+        public void DecreaseSpeed(float deceleration, float decelerationDuration) => Deceleration = deceleration;
+        public void SetMaxHealth(float maxHealth) => MaxHealth = maxHealth;
+        public float GetRestoredHealth() => Restored;
+        public bool IsOnAfightField() => true;
+    }
+
+    private static float Hit(Target target, float damage, float distance = 0, bool closeReduction = false)
+    {
+        var unit = new GameAssets().PlayerUnits[0].GetComponent<Unit>();
+        unit.AttackDistance = 3;
+        unit.IsClosreDamageReduction = closeReduction;
+        unit.InitCurrentPosition(new Vector2(target.Position.x - distance, 0));
+        var before = target.Health;
+        DamageHelper.MakeDamage(target, unit, damage, 2f, 0.5f, 7f, 1f);
+        return before - target.Health;
+    }
+
+    [Fact]
+    public void DamageFollowsArmourKoefsDistanceAndHealthLimits()
+    {
+        Assert.Equal(20f, Hit(new Target(), 10));
+        Assert.Equal(4f, Hit(new Target { Armor = 20 }, 10), 3);
+        Assert.Equal(5f, Hit(new Target { Health = 5 }, 10));
+        Assert.Equal(10f, Hit(new Target(), 10, 0.5f, true));
+        Assert.Equal(15f, Hit(new Target(), 10, 1.5f, true));
+        Assert.Equal(20f, Hit(new Target(), 10, 2.5f, true));
+        var slowed = new Target();
+        Hit(slowed, 10);
+        Assert.Equal(7f, slowed.Deceleration);
+    }
+
+    [Fact]
+    public void HealingStopsAtTheMaximumAndWeakensOnceMuchWasRestored()
+    {
+        Assert.Equal(-10f, Hit(new Target { Health = 90 }, -10));
+        Assert.Equal(-2f, Hit(new Target { Health = 98 }, -10));
+        Assert.Equal(-13.2f, Hit(new Target { Health = 50, Restored = 150 }, -10), 3);
+        Assert.Equal(-6f, Hit(new Target { Health = 50, Restored = 200 }, -10), 3);
+    }
+
+    [Fact]
+    public void EnemyTypesInALevelGrowByTheDistributionSteps()
+    {
+        var level = new GameObject("Level").AddComponent<Level>();
+        var distribution = new List<UnitLevelsDistributionItem>
+        {
+            new UnitLevelsDistributionItem { levelFrom = 0, Step = 10 },
+            new UnitLevelsDistributionItem { levelFrom = 30, Step = 5 }
+        };
+        int Count(int gameLevel) => CooldownEnemyCreateStaregy.InitUnitCountInLevel(gameLevel, level, distribution).UnitCountInLevel;
+        Assert.Equal(new[] { 1, 1, 2, 4, 7, 8 }, new[] { Count(0), Count(9), Count(10), Count(30), Count(45), Count(50) });
+        Assert.Equal(Count(45), Probability2EnemyCreateStaregy.InitUnitCountInLevel(45, level, distribution).UnitCountInLevel);
+        Assert.Equal(5, CooldownEnemyCreateStaregy.InitUnitCountInLevel(5, level, distribution).MaxCountStrongestUnitForSecondWave);
+
+        level.UseLocalUnits = true;
+        level.Enemies = new GameObject[3];
+        Assert.Equal(3, Count(45));
+    }
+
+    private static (int kill, int perfect, int level, int total) End(GameScope gameScope, bool victory)
+    {
+        gameScope.KillScore = 100;
+        gameScope.EndGame(victory);
+        var panel = Play.Find<EndGamePanelController>();
+        return (int.Parse(panel.KillBonusText.text), int.Parse(panel.PerfectVictoryText.text), int.Parse(panel.LevelBonusText.text), int.Parse(panel.ScoreText.text));
+    }
+
+    [Fact]
+    public void WinsOnTheNewestLevelPayTheLevelBonusAndThePerfectOne()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 2));
+        Assert.Equal((170, 90, 405, 665), End(Play.Battle(), true));
+        Assert.Equal(665, Repository.GetMoneyGood());
+        Assert.Equal(3, Repository.GetMaxLevel(Race.People));
+        Assert.True(Repository.GetLevelInfo(2).IsPerfect);
+
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 2));
+        var gameScope = Play.Battle();
+        gameScope.GetPlayerMainUnit().DecreaseCurrentHealth(1);
+        Assert.Equal((170, 0, 405, 575), End(gameScope, true));
+        Assert.False(Repository.GetLevelInfo(2).IsPerfect);
+    }
+
+    [Fact]
+    public void ReplayedLevelsPayOnlyANewPerfectAndLossesOnlyTheKills()
+    {
+        Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 3); Repository.SaveLevel(1, false, 47, 1.5f, 2.2f); });
+        Play.Do("click LevelDown", "click LevelDown");
+        Assert.Equal((170, 60, 0, 230), End(Play.Battle(), true));
+        Assert.True(Repository.GetLevelInfo(1).IsPerfect);
+        Assert.Equal(3, Repository.GetMaxLevel(Race.People));
+
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 3));
+        Play.Do("click LevelDown", "click LevelDown");
+        Assert.Equal((170, 0, 0, 170), End(Play.Battle(), true));
+
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 3));
+        Assert.Equal((170, 0, 0, 170), End(Play.Battle(), false));
+        Assert.Equal(3, Repository.GetMaxLevel(Race.People));
+    }
+
+    [Fact]
+    public void AUnitButtonNeedsTheScoreAndACharge()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        var gameScope = Play.Battle();
+        var button = Play.Find<Button>("CreateSwordsman");
+        Play.Do("wait 1");
+        Assert.False(button.interactable);
+        Play.Do("wait 30");
+        Assert.True(button.interactable);
+        Play.Do("click CreateSwordsman", "click CreateSwordsman");
+        Assert.False(button.interactable);
+        Assert.True(gameScope.GetScore() >= 10);
+        Assert.Equal("CreateSwordsman is disabled\n", Play.Do("click CreateSwordsman"));
+        Play.Do("wait 4");
+        Assert.True(button.interactable);
+    }
+}
