@@ -124,7 +124,7 @@ namespace Assets.Scripts
                 _unitsEfficiencies.Add(i, k);
             }
 
-            _pointBySec = _gameScope.GetLevels()[_gameLevel-1].GetComponent<Level>().LevelPointsInSec/23;
+            _pointBySec = _gameScope.GetLevels()[_gameLevel].GetComponent<Level>().LevelPointsInSec/23;
 
             _nextUnitId = GetUnitIdForCreating();
             _points = _unitsEfficiencies.First().Value;
