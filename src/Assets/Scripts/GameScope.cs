@@ -406,6 +406,7 @@ namespace Assets.Scripts
         public void RemoveFlag()
         {
             Flag.SetActive(false);
+            ButtonHoldPosition.interactable = true;
         }
 
         void FixedUpdate()

@@ -1,7 +1,7 @@
 /*
  * Switches the player's army order. Attack and Retreat set GameScope.GameMode, hide and remove the
- * flag, and toggle their two buttons. HoldPosition only sets WaiteFlag and disables its own
- * button, leaving GameMode unchanged.
+ * flag, and toggle their two buttons. HoldPosition disables its own button and waits for the player
+ * to place the flag on the field, where the units then hold.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,6 +32,16 @@ namespace Assets.Scripts.UI
 
 		public void SetGameModeHoldPosition()
 		{
+			var viewDrag = Camera.main.GetComponent<ViewDrag>();
+			viewDrag.AreaSelector = _gameScope.FlagPrefab;
+			viewDrag.FieldSize = 1;
+			viewDrag.AreaEffectAction = x =>
+			{
+				_gameScope.Flag.transform.position = new Vector3(x, _gameScope.Flag.transform.position.y);
+				_gameScope.Flag.SetActive(true);
+				_gameScope.HoldPositionPoint = new NullableFloat(x);
+				_gameScope.GameMode = GameMode.HoldPosition;
+			};
 			_gameScope.WaiteFlag = true;
 			ButtonAttack.interactable = true;
 			ButtonRetreat.interactable = true;
