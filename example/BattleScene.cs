@@ -122,7 +122,7 @@ public static class BattleScene
         effect.BlockImage = global::Build.Ui(name + "Block", parent).Add<Image>();
         effect.BlockImage.gameObject.SetActive(false);
         effect.AttackCountText = global::Build.Label(name + "Count", button.transform);
-        effect.CooldownTime = 10;
+        effect.CooldownTime = 8;
         effect.VFXs = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(vfx.GetComponent<UnityEngine.ParticleSystem>(), 12));
         effect.AreaSelector = selector;
     }

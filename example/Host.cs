@@ -94,6 +94,9 @@ public static class Host
             if (o.GetComponent<Image>() is Image bar && o.name.EndsWith("Bar")) text.AppendLine(o.name + ": " + Math.Round(bar.fillAmount * 100) + "%");
             if (o.GetComponent<Animator>() is Animator animator && animator.CurrentStateName != null && o.transform is RectTransform)
                 text.AppendLine(o.name + " <" + animator.CurrentStateName + ">");
+            if (o.GetComponent<ITarget>() is ITarget target && !(target is Unit unit && unit.ActionType == ActionType.Wait) && target.GetCurrentHealth() > 0)
+                text.AppendLine(o.name + " at " + target.GetCurrentPosition().x.ToString("0.0", CultureInfo.InvariantCulture) + ", health " + Math.Round(target.GetCurrentHealth()));
+            if (o.name == "Flag(Clone)") text.AppendLine("Flag at " + o.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
         }
         return text.ToString();
     }
