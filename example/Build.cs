@@ -65,7 +65,8 @@ public static class Build
     /// <summary>
     /// A controller from a spec: clauses "VALUE STATE LENGTH [loop] [->NEXT] [EVENT[@TIME]]..." split by ';'.
     /// The state is entered whenever the parameter equals VALUE ("-" for none); "->NEXT" plays the clip to
-    /// its end and then goes to NEXT; an event without a time fires at the clip's end. The first state is
+    /// its end and then goes to NEXT, a bare "->" only lets no transition cut the clip (or its loop) short;
+    /// an event without a time fires at the clip's end. The first state is
     /// the one the animator starts in.
     /// </summary>
     public static RuntimeAnimatorController Controller(string parameter, string spec)
@@ -82,7 +83,7 @@ public static class Build
                 if (word.StartsWith("->"))
                 {
                     state.ExitTime = true;
-                    state.Transitions.Add(new AnimatorTransition { To = word.Substring(2) });
+                    if (word.Length > 2) state.Transitions.Add(new AnimatorTransition { To = word.Substring(2) });
                     continue;
                 }
                 var at = word.Split('@');

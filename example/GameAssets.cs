@@ -17,7 +17,7 @@ public class GameAssets
 
     public const string UnitAnimations =
         "6 Unit_wait 1 loop; 1 Unit_stay 1 loop; 2 Unit_move 1 loop; 3 Unit_attack 1 loop;" +
-        "5 Unit_fight 1 loop SetFightStart@0.1 MakeDamage@0.5 ShowAttackEffect@0.5 SetFightFinish@0.6; 4 Unit_die 1 Destroy";
+        "5 Unit_fight 1 loop -> SetFightStart@0.1 MakeDamage@0.5 ShowAttackEffect@0.5 SetFightFinish@0.6; 4 Unit_die 1 Destroy";
 
     public GameAssets()
     {
