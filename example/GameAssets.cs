@@ -107,6 +107,8 @@ public class GameAssets
         unit.Speed = speed;
         unit.AttackDistance = distance;
         unit.Regeneration = type == typeof(Healer) ? 1 : 0;
+        unit.Deceleration = attackType == AttackType.Wind ? 20 : 0;
+        unit.DecelerationDuration = 2;
         unit.CooldownTime = 4;
         unit.ClipSize = 2;
         unit.WindStartPoint = Build.Obj("WindStartPoint", o.transform, 0.5f, 0.5f);

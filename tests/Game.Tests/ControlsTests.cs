@@ -65,6 +65,19 @@ public class ControlsTests
     }
 
     [Fact]
+    public void DiscordTurnsTheEnemiesInItOnEachOther()
+    {
+        var gameScope = Battle(() => Repository.SaveDiscordAreaEffectLevel(2));
+        Play.Do("wait 12");
+        var enemy = gameScope.EnemyUnits.OfType<Unit>().First();
+        var x = 640 + (enemy.GetCurrentPosition().x - Camera.main.transform.position.x) * 720 / 10;
+        Play.Do("click Discord", "drag 640 400 " + (int)x + " 400", "wait 2");
+        Assert.Single(gameScope.GetDiscordAreaEffects());
+        Assert.Contains(gameScope.EnemyUnits.OfType<Unit>(), u => u.Targets.Any(t => t is Unit target && !target.IsPlayer));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void DraggingTheFieldMovesTheCameraWithinItsBounds()
     {
         Battle();
