@@ -15,12 +15,8 @@ public static class BattleScene
     public static void Build()
     {
         var assets = new GameAssets();
-        var canvas = global::Build.Ui("Canvas", null, 0, 0, Screen.width, Screen.height);
-        canvas.tag = "Canvas";
-        canvas.Add<Canvas>();
+        var canvas = global::Build.Canvas(out var fadeImage);
         var ui = canvas.transform;
-
-        var fadeImage = global::Build.Ui("Fade", ui, 640, 360, 1280, 720).Add<Image>(i => i.color = new Color(0, 0, 0, 1));
         var scoreText = global::Build.Label("ScoreText", ui, "0");
         var waveNum = global::Build.Label("WaveNum", ui);
         global::Build.Localized("WaveLabel", ui, "Wave");

@@ -25,6 +25,16 @@ public static class Build
         return o;
     }
 
+    /// <summary>The scene's canvas (tagged "Canvas") with the full-screen image its fader darkens, dark at first.</summary>
+    public static GameObject Canvas(out Image fadeImage)
+    {
+        var canvas = Ui("Canvas", null, 0, 0, Screen.width, Screen.height);
+        canvas.tag = "Canvas";
+        canvas.Add<Canvas>();
+        fadeImage = Ui("Fade", canvas.transform, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height).Add<Image>(i => i.color = new Color(0, 0, 0, 1));
+        return canvas;
+    }
+
     public static T Add<T>(this GameObject o, Action<T> set = null) where T : Component
     {
         var component = o.AddComponent<T>();
