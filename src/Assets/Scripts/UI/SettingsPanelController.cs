@@ -61,7 +61,9 @@ namespace Assets.Scripts.UI
         /// </summary>
         public void ClosePanel()
         {
-            MenuSwithcer.GetInstance().CloseSettings();
+            var menuSwithcer = MenuSwithcer.GetInstance();
+            if (menuSwithcer != null)
+                menuSwithcer.CloseSettings();
             Object.Destroy(transform.gameObject);
         }
 
