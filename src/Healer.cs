@@ -74,6 +74,8 @@ public class Healer : Unit
 
     public override void InitAttackPoint()
     {
+        if (GameScope == null)
+            return;
         _attackPoint = IsPlayer ? GameScope.GetPlayerAttackPoint() : GameScope.GetEnemyAttackPoint();
     }
 
