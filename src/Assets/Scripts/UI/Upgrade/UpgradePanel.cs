@@ -136,7 +136,7 @@ namespace Assets.Scripts.UI.Upgrade
         {
             _unitParams.supportRichText = true;
 
-            var isLevelOk = Repository.Repository.GetMaxLevel(StaticParams.SelectedSide) >= Unit.StartLevel;
+            var isLevelOk = Repository.Repository.GetMaxLevel(StaticParams.SelectedSide) >= Unit.StartLevel - 1;
 
             if (isLevelOk)
             {
