@@ -1,5 +1,5 @@
 // The host's commands, one a line, as a player uses the game:
-//   click NAME | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | wait SECONDS | show
+//   click NAME [N] | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | wait SECONDS | show
 // Frames run at 60 a second of simulated time.
 using System;
 using System.Globalization;
@@ -32,7 +32,7 @@ public static class Host
         float F(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
         switch (words[0])
         {
-            case "click": return Click(words[1]);
+            case "click": return Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
             case "set": return Set(words[1], string.Join(" ", words.Skip(2)));
             case "tap": Drag(F(1), F(2), F(1), F(2)); return "";
             case "drag": Drag(F(1), F(2), F(3), F(4)); return "";
@@ -43,12 +43,13 @@ public static class Host
         }
     }
 
-    private static GameObject Find(string name)
-        => Engine.SceneObjects.FirstOrDefault(o => o.activeInHierarchy && (o.name == name || o.name == name + "(Clone)"));
+    /// <summary>The nth active object of that name on screen (rows of a list share their children's names).</summary>
+    private static GameObject Find(string name, int nth = 1)
+        => Engine.SceneObjects.Where(o => o.activeInHierarchy && (o.name == name || o.name == name + "(Clone)")).ElementAtOrDefault(nth - 1);
 
-    private static string Click(string name)
+    private static string Click(string name, int nth)
     {
-        var button = Find(name)?.GetComponent<Button>();
+        var button = Find(name, nth)?.GetComponent<Button>();
         if (button == null || !button.enabled) return "no button " + name + " on screen\n";
         if (!button.interactable) return name + " is disabled\n";
         button.onClick.Invoke();

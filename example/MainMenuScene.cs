@@ -10,13 +10,10 @@ public static class MainMenuScene
     public static void Build()
     {
         var assets = new GameAssets();
-        var canvas = global::Build.Ui("Canvas", null, 0, 0, Screen.width, Screen.height);
-        canvas.tag = "Canvas";
-        canvas.Add<Canvas>();
+        var canvas = global::Build.Canvas(out var fadeImage);
         var ui = canvas.transform;
-        var fadeImage = global::Build.Ui("Fade", ui, 640, 360, 1280, 720).Add<Image>(i => i.color = new Color(0, 0, 0, 1));
 
-        var scene = global::Build.Obj("Scene");
+        var scene = global::Build.Ui("Scene", null);
         scene.Animate(global::Build.Controller("MainMenuAnimationState", "0 MainPage 0.3; 1 UpgradePage 0.3"));
         var cameraObject = global::Build.Obj("Camera", null, 0, 0);
         cameraObject.tag = "MainCamera";
