@@ -20,13 +20,11 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => _parameters[name] = value;
         public void SetBool(string name, bool value) => _parameters[name] = value ? 1 : 0;
         public int GetInteger(string name) => _parameters.TryGetValue(name, out var value) ? value : 0;
-        public bool GetBool(string name) => GetInteger(name) != 0;
 
         /// <summary>Name of the state that plays, for the host's screen.</summary>
         public string CurrentStateName => _state?.Name;
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo(_state?.Name, _state?.Clip == null || _state.Clip.length == 0 ? 1 : _time / _state.Clip.length);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(_state?.Name);
 
         internal void Advance(float deltaTime)
         {
@@ -124,8 +122,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         private readonly string _name;
-        public float normalizedTime { get; }
-        public AnimatorStateInfo(string name, float normalizedTime) { _name = name; this.normalizedTime = normalizedTime; }
+        public AnimatorStateInfo(string name) { _name = name; }
         public bool IsName(string name) => name == _name || name == "Base." + _name;
     }
 

@@ -41,7 +41,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] private List<UnityAction> _listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => (_listeners ??= new List<UnityAction>()).Add(call);
-        public void RemoveAllListeners() => _listeners?.Clear();
 
         public void Invoke()
         {
