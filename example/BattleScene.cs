@@ -143,10 +143,17 @@ public static class BattleScene
         return popup;
     }
 
+    /// <summary>A panel that pauses the battle once shown and destroys itself after its hide clip.</summary>
+    private static GameObject PausingPanel(string name, float width, float height)
+    {
+        var panel = Engine.Prefab(global::Build.Ui(name, null, 640, 360, width, height));
+        panel.Animate(global::Build.Controller("State", "0 Show 0.3 GamePause; 1 Hide 0.3 DestroyThis"));
+        return panel;
+    }
+
     private static GameObject GameMenuPanel()
     {
-        var panel = Engine.Prefab(global::Build.Ui("GameMenuPanel", null, 640, 360, 500, 400));
-        panel.Animate(global::Build.Controller("State", "0 Show 0.3 GamePause; 1 Hide 0.3 DestroyThis"));
+        var panel = PausingPanel("GameMenuPanel", 500, 400);
         var controller = panel.Add<GameMenuController>(m => m.SettingsPanel = Panels.Settings());
         controller.GameMenuPanel = panel;
         global::Build.Localized("PauseTitle", panel.transform, "Pause");
@@ -159,8 +166,7 @@ public static class BattleScene
 
     private static GameObject EndGamePanel()
     {
-        var panel = Engine.Prefab(global::Build.Ui("EndGamePanel", null, 640, 360, 600, 400));
-        panel.Animate(global::Build.Controller("State", "0 Show 0.3 GamePause; 1 Hide 0.3 DestroyThis"));
+        var panel = PausingPanel("EndGamePanel", 600, 400);
         var controller = panel.Add<EndGamePanelController>();
         controller.Text = global::Build.Label("Result", panel.transform);
         global::Build.Localized("KillBonusLabel", panel.transform, "KillBonus");
@@ -178,8 +184,7 @@ public static class BattleScene
 
     private static GameObject StoryPanel()
     {
-        var panel = Engine.Prefab(global::Build.Ui("StoryPanel", null, 640, 360, 700, 500));
-        panel.Animate(global::Build.Controller("State", "0 Show 0.3 GamePause; 1 Hide 0.3 DestroyThis"));
+        var panel = PausingPanel("StoryPanel", 700, 500);
         global::Build.Label("Text", panel.transform);
         var controller = panel.Add<StoryPanelController>();
         global::Build.Button("Continue", panel.transform, controller, "HideGameMenu");
