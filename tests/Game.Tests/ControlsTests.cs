@@ -44,6 +44,33 @@ public class ControlsTests
     }
 
     [Fact]
+    public void AttackOrRetreatDropsAHoldPositionStillWaitingForItsFlag()
+    {
+        var gameScope = Battle();
+        foreach (var order in new[] { "Attack", "Retreat" })
+        {
+            Play.Do("click HoldPosition", "click " + order, "drag 640 400 700 400");
+            Assert.False(gameScope.WaiteFlag);
+            Assert.False(gameScope.Flag.activeSelf);
+            Assert.Equal(order, gameScope.GameMode.ToString());
+        }
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AMonkSentWhereItWouldGoJoinsTheArmy()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        BattleScene.IsTestMode = true;
+        var gameScope = Play.Battle();
+        Play.Do("click CreateSwordsman", "click Retreat", "wait 5");
+        Assert.Equal(gameScope.GetPlayerRetreatPoint(), Army(gameScope).Single().GetCurrentPosition().x);
+        Play.Do("click CreateMonk");
+        Assert.Contains(Army(gameScope), u => u is Healer);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void AnAreaEffectIsPlacedOnTheFieldAndEndsAfterItsTime()
     {
         var gameScope = Battle(() => { Repository.SaveDecelerationAreaEffectLevel(1); Repository.SaveDiscordAreaEffectLevel(0); });

@@ -104,7 +104,9 @@ namespace Assets.Scripts
 
             lock (obj.DieLockObject)
             {
-                obj.MoveMode(obj.GetMoveTarget().Value, true);
+                var moveTarget = obj.GetMoveTarget();
+                if (moveTarget != null)
+                    obj.MoveMode(moveTarget.Value, true);
             }
 
             return obj;

@@ -1,7 +1,8 @@
 /*
  * Switches the player's army order. Attack and Retreat set GameScope.GameMode, hide and remove the
- * flag, and toggle their two buttons. HoldPosition disables its own button and waits for the player
- * to place the flag on the field, where the units then hold.
+ * flag, drop a hold position still waiting for its flag, and toggle their two buttons. HoldPosition
+ * disables its own button and waits for the player to place the flag on the field, where the units
+ * then hold.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,6 +29,7 @@ namespace Assets.Scripts.UI
 			ButtonAttack.interactable = false;
 			ButtonRetreat.interactable = true;
 			_gameScope.RemoveFlag();
+			CancelHoldPosition();
 		}
 
 		public void SetGameModeHoldPosition()
@@ -48,6 +50,15 @@ namespace Assets.Scripts.UI
 			ButtonHoldPosition.interactable = false;
 		}
 
+		private void CancelHoldPosition()
+		{
+			var viewDrag = Camera.main.GetComponent<ViewDrag>();
+			if (_gameScope.WaiteFlag && viewDrag.AreaSelector == _gameScope.FlagPrefab)
+			{
+				viewDrag.DestroyAreaSelector();
+			}
+		}
+
 		public void SetGameModeRetreat()
 		{
 			_gameScope.GameMode = GameMode.Retreat;
@@ -55,6 +66,7 @@ namespace Assets.Scripts.UI
 			ButtonAttack.interactable = true;
 			ButtonRetreat.interactable = false;
 			_gameScope.RemoveFlag();
+			CancelHoldPosition();
 		}
 	}
 }
