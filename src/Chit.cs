@@ -18,6 +18,7 @@ public class Chit : MonoBehaviour
     public void AddMoney()
     {
         Repository.SaveMoneyGood(Repository.GetMoneyGood() + 100000);
+        UpgradeSceneController.GetInstance().UpdateMoney();
     }
 
     public void SetLevelPointBySec()

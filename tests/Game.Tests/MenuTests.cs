@@ -434,22 +434,28 @@ public class MenuTests
     }
 
     [Fact]
-    public void EachCommonUpgradeIsDisabledAtItsMaximum()
+    public void EachCommonUpgradeIsDisabledAtItsMaximumWhetherBoughtOrOpened()
     {
-        Launch(100000);
+        var money = 1000000;
+        Launch(money);
         Play.Do("click Upgrades");
         foreach (var strategy in All<CommonUpgradeStrategyBase>())
         {
-            SaveCommonLevel[strategy.Name](strategy.MaxLevel);
-            Play.Do("click " + strategy.Name, "wait 0.4");
-            var panel = Play.Find<UpgradeCommonPanelScript>();
-            Assert.Equal(string.Format("Level {0} of {0}", strategy.MaxLevel), Child(panel, "ParamsValue"));
-            Assert.Equal("", Child(panel, "Price"));
-            Assert.Equal(strategy.GetDescription(), Child(panel, "UpgradeDescription"));
-            Assert.Equal("UpgradeButton is disabled\n", Play.Do("click UpgradeButton"));
+            SaveCommonLevel[strategy.Name](strategy.MaxLevel - 1);
+            money -= strategy.GetUpgradePrice();
+            Play.Do("click " + strategy.Name, "wait 0.4", "click UpgradeButton");
+            for (var open = 0; open < 2; open++)
+            {
+                var panel = Play.Find<UpgradeCommonPanelScript>();
+                Assert.Equal(string.Format("Level {0} of {0}", strategy.MaxLevel), Child(panel, "ParamsValue"));
+                Assert.Equal("", Child(panel, "Price"));
+                Assert.Equal(strategy.GetDescription(), Child(panel, "UpgradeDescription"));
+                Assert.Equal("UpgradeButton is disabled\n", Play.Do("click UpgradeButton"));
+                Play.Do("click CloseButton", "wait 0.5", "click " + strategy.Name, "wait 0.4");
+            }
             Play.Do("click CloseButton", "wait 0.5");
         }
-        Money(100000);
+        Money(money);
         Play.NoErrors();
     }
 
@@ -504,7 +510,7 @@ public class MenuTests
     {
         Launch(5);
         Play.Do("click AddMoney");
-        Assert.Equal(100005, Repository.GetMoneyGood());
+        Money(100005);
 
         Play.Do("set LevelPointBySec 60", "click SaveLevelPointBySec", "set LevelFuncShift 2.5", "click SaveLevelFuncShift",
             "set LevelFuncLength 3", "click SaveLevelFuncLength");

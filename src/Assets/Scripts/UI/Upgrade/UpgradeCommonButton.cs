@@ -132,8 +132,8 @@ namespace Assets.Scripts.UI.Upgrade
         /// <summary>
         /// Too little money opens the market and stops. Otherwise, below the maximum, the upgrade
         /// runs and the texts, level, price and scene money are redrawn, since buying changes all
-        /// of them. Reaching the maximum here leaves the listener attached, so later clicks stop at
-        /// IsNotMaxLevel unless money is short.
+        /// of them. Reaching the maximum here disables the upgrade button, as opening the panel at the
+        /// maximum does.
         /// </summary>
         private void ExecuteUpgradeIfCan()
         {
@@ -149,6 +149,10 @@ namespace Assets.Scripts.UI.Upgrade
                 UpdateTexts();
                 UpdateLevelAndPrice();
                 _upgradeSceneController.UpdateMoney();
+                if (!_upgradeStrategy.IsNotMaxLevel())
+                {
+                    GameObjectHelper.GetChildByName(_upgradePanel, "UpgradeButton").GetComponent<Button>().interactable = false;
+                }
             }
         }
     }
