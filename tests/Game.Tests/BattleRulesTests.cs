@@ -99,6 +99,7 @@ public class BattleRulesTests
         gameScope.GetPlayerMainUnit().DecreaseCurrentHealth(1);
         Assert.Equal((170, 0, 405, 575), End(gameScope, true));
         Assert.False(Repository.GetLevelInfo(2).IsPerfect);
+        Play.NoErrors();
     }
 
     [Fact]
@@ -117,6 +118,7 @@ public class BattleRulesTests
         Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 3));
         Assert.Equal((170, 0, 0, 170), End(Play.Battle(), false));
         Assert.Equal(3, Repository.GetMaxLevel(Race.People));
+        Play.NoErrors();
     }
 
     [Fact]
@@ -135,5 +137,6 @@ public class BattleRulesTests
         Assert.Equal("CreateSwordsman is disabled\n", Play.Do("click CreateSwordsman"));
         Play.Do("wait 4");
         Assert.True(button.interactable);
+        Play.NoErrors();
     }
 }

@@ -115,6 +115,7 @@ public class ControlsTests
         Play.Do("drag 300 400 1200 400", "drag 300 400 1200 400");
         var limit = Camera.main.GetComponent<ViewDrag>().XMin + Camera.main.orthographicSize * Camera.main.aspect;
         Assert.Equal(limit, camera.position.x, 2);
+        Play.NoErrors();
     }
 
     [Fact]
@@ -211,5 +212,6 @@ public class ControlsTests
         Assert.Null(Play.Find<ScoreIncTextEffectController>());
         callback.Invoke(ads, new object[] { UnityEngine.Advertisements.ShowResult.Skipped });
         Assert.NotNull(Play.Find<ScoreIncTextEffectController>());
+        Play.NoErrors();
     }
 }

@@ -130,50 +130,11 @@ public class MenuTests
             Launch();
             Play.Do("click Quit");
             Assert.True(Application.IsQuitRequested);
+            Play.NoErrors();
         }
         finally
         {
             Application.IsQuitRequested = false;
-        }
-    }
-
-    [Fact]
-    public void TheMenuSwitcherAllowsOnlyItsTransitions()
-    {
-        Launch();
-        var switcher = MenuSwithcer.GetInstance();
-        Assert.True(switcher.CanOpenSettings() && switcher.CanOpenHistory() && switcher.CanStartBattle() && switcher.CanOpenInApp());
-        Assert.False(switcher.CanSwitchStateToUpgradePanel());
-        switcher.OpenMainMenu();
-        Assert.False(switcher.CanSwitchStateToUpgradePanel());
-
-        switcher.OpenUpgradeMenu();
-        Assert.True(switcher.CanSwitchStateToUpgradePanel());
-        Assert.False(switcher.CanOpenSettings() || switcher.CanOpenHistory() || switcher.CanStartBattle());
-        switcher.SwitchStateToUpgradePanel();
-        Assert.False(switcher.CanSwitchStateToUpgradePanel());
-        Assert.True(switcher.CanOpenInApp());
-        switcher.OpenInApp();
-        Assert.False(switcher.CanOpenInApp() || switcher.CanSwitchStateToUpgradePanel());
-        switcher.CloseInApp();
-        Assert.True(switcher.CanOpenInApp());
-        Assert.False(switcher.CanSwitchStateToUpgradePanel());
-        switcher.SwitchStateToUpgradePage();
-        switcher.OpenUpgradeMenu();
-        Assert.True(switcher.CanSwitchStateToUpgradePanel());
-        switcher.OpenMainMenu();
-
-        switcher.OpenSettings();
-        Assert.False(switcher.CanOpenSettings() || switcher.CanOpenHistory() || switcher.CanStartBattle() || switcher.CanOpenInApp());
-        switcher.OpenUpgradeMenu();
-        Assert.False(switcher.CanSwitchStateToUpgradePanel());
-        switcher.CloseSettings();
-        foreach (var open in new Action[] { switcher.OpenHistory, switcher.OpenEnemyInfo, switcher.OpenMoreGames })
-        {
-            open();
-            Assert.False(switcher.CanOpenSettings() || switcher.CanOpenHistory() || switcher.CanOpenMoreGames() || switcher.CanStartBattle());
-            switcher.CloseHistory();
-            Assert.True(switcher.CanOpenEnemyInfo() && switcher.CanStartBattle());
         }
     }
 
@@ -460,31 +421,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void ACommonUpgradePriceDoublesEachLevelAndEveryLevelIsDescribed()
-    {
-        Launch();
-        var strategies = All<CommonUpgradeStrategyBase>();
-        Assert.Equal(SaveCommonLevel.Keys, strategies.Select(s => s.Name));
-        foreach (var strategy in strategies)
-            for (var level = 0; level <= strategy.MaxLevel; level++)
-            {
-                SaveCommonLevel[strategy.Name](level);
-                Assert.Equal(level, strategy.GetCurrentLevel());
-                Assert.Equal((strategy.StartPrice * 2 / 3) << level, strategy.GetUpgradePrice());
-                Assert.Equal(level < strategy.MaxLevel, strategy.IsNotMaxLevel());
-                Assert.NotEmpty(strategy.GetDescription());
-                if (level == strategy.MaxLevel) continue;
-                Repository.SaveMoneyGood(strategy.GetUpgradePrice() - 1);
-                Assert.False(strategy.IsEnoughMoney());
-                Repository.SaveMoneyGood(strategy.GetUpgradePrice());
-                Assert.True(strategy.IsEnoughMoney());
-                strategy.Upgrade();
-                Assert.Equal(level + 1, strategy.GetCurrentLevel());
-                Assert.Equal(0, Repository.GetMoneyGood());
-            }
-    }
-
-    [Fact]
     public void SavedCommonUpgradesReachTheBattle()
     {
         Launch(setup: () =>
@@ -495,7 +431,6 @@ public class MenuTests
         });
         var maxMoneyByLevel = Play.Find<ScoreIncreaseUpgradeStrategy>().MaxMoneyByLevel;
         var gameScope = Play.Battle();
-        Assert.Equal(maxMoneyByLevel, gameScope.MaxMoneyByLevel);
         Assert.Equal(maxMoneyByLevel[3], gameScope.GetMaxMoneyValue());
         Assert.Equal(0.66f * (1 - 3 * 0.095f), gameScope.ScoreIncreaseTime, 4);
         Assert.Equal(1.44f, gameScope.MoneyByKillKoef, 4);

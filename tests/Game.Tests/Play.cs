@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>Drives the game through the example's host, as a player would.</summary>
 public static class Play
 {
-    public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "village-battle-tests-" + Environment.ProcessId + ".json");
+    public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".json");
 
     [ModuleInitializer]
     internal static void PointPlayerPrefsAtTestFile()
