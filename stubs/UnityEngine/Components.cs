@@ -68,7 +68,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         [System.NonSerialized] private bool _playing;
-        public bool isPlaying => _playing;
         public void Play() => _playing = true;
         public void Stop() => _playing = false;
         public bool IsAlive() => _playing;

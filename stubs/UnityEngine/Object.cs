@@ -168,8 +168,6 @@ namespace UnityEngine
             set => localPosition = parentValue == null ? value : value - parentValue.position;
         }
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             var world = position;

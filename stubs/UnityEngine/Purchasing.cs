@@ -11,14 +11,10 @@ namespace UnityEngine.Purchasing.Extension { public interface IPurchasingModule 
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { PaymentDeclined }
 
     public interface IStoreListener
     {
@@ -81,7 +77,7 @@ namespace UnityEngine.Purchasing
             var storeId = storeIDs?.For(GooglePlay.Name) ?? id;
             // A plain price per product: $0.99, $1.99, $2.99, ...
             var price = "$" + (0.99 + products.Count).ToString("0.00", CultureInfo.InvariantCulture);
-            products.Add(new Product(new ProductDefinition(id, storeId, type), new ProductMetadata(price)));
+            products.Add(new Product(new ProductDefinition(id, storeId), new ProductMetadata(price)));
             return this;
         }
     }
@@ -90,9 +86,7 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
-        { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        internal ProductDefinition(string id, string storeSpecificId) { this.id = id; this.storeSpecificId = storeSpecificId; }
     }
 
     public class ProductMetadata
@@ -129,8 +123,8 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Test seam: only tests set this. Answers whether the store takes payment for a product.
-        public static Func<Product, bool> StoreAnswer = p => false;
+        // Test seam, reachable from the tests alone: whether the store takes payment for a product.
+        internal static Func<Product, bool> StoreAnswer = p => false;
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -199,7 +193,6 @@ namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception
     {
-        public IAPSecurityException() { }
         public IAPSecurityException(string message) : base(message) { }
     }
 

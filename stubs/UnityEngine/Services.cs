@@ -17,7 +17,7 @@ namespace UnityEngine
         public static float fixedDeltaTime => 0.02f;
     }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
@@ -58,14 +58,14 @@ namespace UnityEngine
         public static int height = 720;
     }
 
-    public enum RuntimePlatform { LinuxPlayer, OSXPlayer, WindowsPlayer, IPhonePlayer, Android }
+    public enum RuntimePlatform { LinuxPlayer, OSXPlayer, IPhonePlayer }
 
-    public enum SystemLanguage { English, Ukrainian, Unknown }
+    public enum SystemLanguage { English, Ukrainian }
 
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string identifier => "com.village.battle";
+        public static string identifier => "com.example.game";
         public static SystemLanguage systemLanguage
             => (Environment.GetEnvironmentVariable("LANG") ?? "").StartsWith("uk") ? SystemLanguage.Ukrainian : SystemLanguage.English;
 
@@ -106,7 +106,7 @@ namespace UnityEngine
 
         private static string FilePath
             => Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")
-               ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VillageBattle", "playerprefs.json");
+               ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "game", "playerprefs.json");
 
         private static Dictionary<string, string> Values
         {
