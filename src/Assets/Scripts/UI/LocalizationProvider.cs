@@ -89,32 +89,14 @@ namespace Assets.Scripts.UI
             { "Tip2", new[] { "Монахи лікують поранених поруч, тому бережіть їх.", "Monks heal the wounded nearby, so keep them safe." } },
             { "Tip3", new[] { "Між боями витрачайте зароблені монети на покращення.", "Between battles, spend the coins you earn on upgrades." } },
 
-            { "Play", new[] { "Грати", "Play" } },
-            { "Upgrades", new[] { "Покращення", "Upgrades" } },
             { "Settings", new[] { "Налаштування", "Settings" } },
             { "History", new[] { "Історія", "History" } },
             { "EnemyInfo", new[] { "Вороги", "Enemies" } },
-            { "MoreGames", new[] { "Інші ігри", "More games" } },
-            { "Store", new[] { "Крамниця", "Store" } },
-            { "Continue", new[] { "Продовжити", "Continue" } },
-            { "Loading", new[] { "Завантаження...", "Loading..." } },
-            { "Close", new[] { "Закрити", "Close" } },
-            { "Back", new[] { "Назад", "Back" } },
-            { "Restart", new[] { "Почати знову", "Restart" } },
-            { "MainMenu", new[] { "Головне меню", "Main menu" } },
             { "Pause", new[] { "Пауза", "Pause" } },
             { "FxVolume", new[] { "Звуки", "Sound effects" } },
             { "MusicVolume", new[] { "Музика", "Music" } },
             { "Language", new[] { "Мова", "Language" } },
-            { "Unlock", new[] { "Відкрити", "Unlock" } },
-            { "Upgrade", new[] { "Покращити", "Upgrade" } },
             { "Wave", new[] { "Хвиля", "Wave" } },
-            { "Attack", new[] { "Атака", "Attack" } },
-            { "Retreat", new[] { "Відступ", "Retreat" } },
-            { "HoldPosition", new[] { "Тримати позицію", "Hold position" } },
-            { "Deceleration", new[] { "Сповільнення", "Slowdown" } },
-            { "Discord", new[] { "Розбрат", "Discord" } },
-            { "PlayerRage", new[] { "Лють", "Rage" } },
             { "MoreGamesText", new[] { "Спробуйте й інші наші ігри!", "Try our other games too!" } },
             { "StoreTitle", new[] { "Крамниця", "Store" } },
             { "NoAds", new[] { "Без реклами", "No ads" } },
@@ -127,10 +109,9 @@ namespace Assets.Scripts.UI
         public static string GetLocalization(string key)
         {
             string[] values;
-            if (string.IsNullOrEmpty(key) || !Strings.TryGetValue(key, out values))
+            if (!Strings.TryGetValue(key, out values))
                 return key;
-            var index = Repository.Repository.GetLanguage();
-            return index >= 0 && index < values.Length ? values[index] : values[values.Length - 1];
+            return values[Repository.Repository.GetLanguage()];
         }
 
         public static string GetLanguage()
