@@ -97,7 +97,7 @@ public static class BattleScene
         gameScope.WaveNum = waveNum;
         gameScope.PerfectStar = perfectStar;
         gameScope.ButtonHoldPosition = modes.ButtonHoldPosition;
-        gameScope.MaxMoneyByLevel = new[] { 60, 80, 100, 130, 160, 200, 250, 300, 360, 430, 500 };
+        gameScope.MaxMoneyByLevel = GameAssets.MaxMoneyByLevel;
         gameScope.EndGamePanel = EndGamePanel();
         gameScope.StoryPanel = StoryPanel();
         gameScope.BossTutorialPanel = TutorialPanel("BossTutorialPanel", "Tip1");

@@ -14,6 +14,8 @@ public class GameAssets
     public GameObject[] Enemies;
     public GameObject Levels;
     public GameObject UnitRepository;
+    /// <summary>The battle's score maximum at each score increase level.</summary>
+    public static readonly int[] MaxMoneyByLevel = { 60, 80, 100, 130, 160, 200, 250, 300, 360, 430, 500 };
 
     public const string UnitAnimations =
         "6 Unit_wait 1 loop; 1 Unit_stay 1 loop; 2 Unit_move 1 loop; 3 Unit_attack 1 loop;" +

@@ -18,8 +18,7 @@ public static class MenuPanels
             button.onClick.AddPersistentListener(upgrade, "ShowUpgradePanel");
         }
         var commonPanel = CommonUpgradePanel();
-        Common<ScoreIncreaseUpgradeStrategy>(page, commonPanel, "ScoreIncrease", 300, 10).MaxMoneyByLevel =
-            new[] { 60, 80, 100, 130, 160, 200, 250, 300, 360, 430, 500 };
+        Common<ScoreIncreaseUpgradeStrategy>(page, commonPanel, "ScoreIncrease", 300, 10).MaxMoneyByLevel = GameAssets.MaxMoneyByLevel;
         Common<VillageHealthUpgradeStrategy>(page, commonPanel, "VillageHealth", 300, 10);
         Common<MoneyByKillUpgradeStrategy>(page, commonPanel, "MoneyByKill", 300, 10);
         Common<DecelerationAreaEffectUpgradeStrategy>(page, commonPanel, "DecelerationAreaEffect", 450, 8);
