@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Repository;
 using Assets.Scripts.UI;
@@ -118,6 +119,53 @@ public class BattleRulesTests
         Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 3));
         Assert.Equal((170, 0, 0, 170), End(Play.Battle(), false));
         Assert.Equal(3, Repository.GetMaxLevel(Race.People));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void TheHealthBarsFollowTheVillageAndTheBoss()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        var village = Play.Battle().GetPlayerMainUnit();
+        var boss = Play.Find<Boss>();
+        village.DecreaseCurrentHealth(village.GetMaxHealth() / 4);
+        boss.DecreaseCurrentHealth(boss.GetMaxHealth() / 2);
+        Assert.Equal(0.75f, Play.Find<Image>("VillageHealthBar").fillAmount);
+        Assert.Equal(0.5f, Play.Find<Image>("BossHealthBar").fillAmount);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void APlayerUnitInTheRageHitsHarder()
+    {
+        Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SavePlayerRageAreaEffectLevel(1); });
+        var gameScope = Play.Battle();
+        Play.Do("wait 12", "click CreateSwordsman", "wait 4");
+        var swordsman = gameScope.PlayerUnits.OfType<Unit>().Single();
+        var target = new Target { Health = 1000, MaxHealth = 1000, Position = swordsman.GetCurrentPosition() + new Vector2(0.5f, 0) };
+        float Hit()
+        {
+            if (!swordsman.Targets.Contains(target)) swordsman.Targets.Insert(0, target);
+            var before = target.Health;
+            while (target.Health == before) Play.Do("wait 0.1");
+            return before - target.Health;
+        }
+        var normal = Hit();
+        var x = 640 + (swordsman.GetCurrentPosition().x - Camera.main.transform.position.x) * 72;
+        Play.Do("click PlayerRage", "drag 640 400 " + (int)x + " 400");
+        Assert.Equal(normal * Play.Find<PlayerRageAreaEffectButton>().GetValue(), Hit(), 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AnAdShowsBeforeTheMenuAfterAWinPastTheTenthLevelUnlessTheAdsAreOff()
+    {
+        foreach (var adsOff in new[] { false, true })
+        {
+            Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 12); if (adsOff) Repository.TurnOffShowAds(); });
+            End(Play.Battle(), true);
+            Assert.Equal(adsOff ? "" : "[ad shown]", Play.Printed("click Close"));
+        }
         Play.NoErrors();
     }
 

@@ -77,6 +77,20 @@ public class BattleTests
     }
 
     [Fact]
+    public void UnitsPassTheGateFightAndKillsEarnScore()
+    {
+        Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SaveMoneyByKillLevel(4); });
+        var gameScope = Play.Battle();
+        var gate = Play.Find<Animator>("Gate");
+        Play.Do("wait 8", "click CreateSwordsman", "wait 1");
+        Assert.Equal("Gate_open", gate.CurrentStateName);
+        for (var t = 0; t < 60 && gameScope.KillScore == 0; t++) Play.Do("wait 1");
+        Assert.Equal("Gate_closed", gate.CurrentStateName);
+        Assert.Equal(new GameAssets().Enemies[0].GetComponent<Unit>().ScoreByKilling * 1.44f, gameScope.KillScore, 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void AWonBattleOnTheNewestLevelOpensTheNextAndShowsItsStory()
     {
         Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SaveMoneyGood(100); });

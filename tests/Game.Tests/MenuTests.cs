@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Repository;
@@ -205,12 +204,7 @@ public class MenuTests
     {
         Launch();
         Play.Do("click MoreGames", "wait 0.4");
-        var console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try { Play.Do("click GameLink"); }
-        finally { Console.SetOut(console); }
-        Assert.Equal("[open url] https://example.com/more-games", output.ToString().Trim());
+        Assert.Equal("[open url] https://example.com/more-games", Play.Printed("click GameLink"));
 
         Play.Do("click CloseMoreGames", "wait 0.5", "click History");
         Assert.Empty(All<MoreGamesController>());

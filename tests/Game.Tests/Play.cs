@@ -74,6 +74,17 @@ public static class Play
             Do("click CreateSwordsman", "click CreateArcher", "wait 3");
     }
 
+    /// <summary>What the game printed to the console while the commands ran.</summary>
+    public static string Printed(params string[] commands)
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { Do(commands); }
+        finally { Console.SetOut(console); }
+        return output.ToString().Trim();
+    }
+
     public static string Text(string name) => Find<UnityEngine.UI.Text>(name)?.text;
 
 }
