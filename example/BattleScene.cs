@@ -15,6 +15,10 @@ public static class BattleScene
     public static void Build()
     {
         var assets = new GameAssets();
+        // The camera comes first: the project's script order updates its scripts (ViewDrag) before the others'.
+        var cameraObject = global::Build.Obj("Camera", null, -6, 0);
+        cameraObject.tag = "MainCamera";
+        cameraObject.Add<Camera>();
         var canvas = global::Build.Canvas(out var fadeImage);
         var ui = canvas.transform;
         var scoreText = global::Build.Label("ScoreText", ui, "0");
@@ -67,9 +71,6 @@ public static class BattleScene
         if (IsTestMode) global::Build.Button("TestUnitButton", ui, gameScope, "CreateTestUnit");
 
         var middle = global::Build.Obj("Middle", null, -4, 2);
-        var cameraObject = global::Build.Obj("Camera", null, -6, 0);
-        cameraObject.tag = "MainCamera";
-        cameraObject.Add<Camera>();
         cameraObject.Animate(global::Build.Controller("State", "0 Camera_idle 1 loop; 1 Camera_to_boss 2 CreatePortal@1; 2 Camera_to_village 2 ShowVillageTutorial"), false);
         cameraObject.Add<ViewDrag>(v => { v.XMin = -16; v.XMax = 20; v.ButtonsPanel = buttons; v.Middel = middle; v.Canvas = canvas.GetComponent<Canvas>(); });
         cameraObject.Add<TutorialController>();

@@ -10,14 +10,15 @@ public static class MainMenuScene
     public static void Build()
     {
         var assets = new GameAssets();
+        // The camera comes first: the project's script order updates its scripts (MenuSwithcer) before the others'.
+        var cameraObject = global::Build.Obj("Camera", null, 0, 0);
+        cameraObject.tag = "MainCamera";
+        cameraObject.Add<Camera>();
         var canvas = global::Build.Canvas(out var fadeImage);
         var ui = canvas.transform;
 
         var scene = global::Build.Ui("Scene", null);
         scene.Animate(global::Build.Controller("MainMenuAnimationState", "0 MainPage 0.3; 1 UpgradePage 0.3"));
-        var cameraObject = global::Build.Obj("Camera", null, 0, 0);
-        cameraObject.tag = "MainCamera";
-        cameraObject.Add<Camera>();
         var switcher = cameraObject.Add<MenuSwithcer>(s => s.Scene = scene);
 
         var menuObject = global::Build.Obj("Menu");

@@ -52,6 +52,15 @@ public class BattleTests
     }
 
     [Fact]
+    public void AfterTheTutorialsLastTapHoldPositionPlacesTheFlag()
+    {
+        Play.Launch(firstStart: true);
+        Play.Do("click ContinueButton", "wait 20", "tap 640 400", "wait 5", "tap 640 400", "wait 3", "click HoldPosition", "drag 640 400 700 400");
+        Assert.True(Play.Find<GameScope>().Flag.activeSelf);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void PlayBuildsTheScoreSendsWavesAndLetsThePlayerSendUnits()
     {
         Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));

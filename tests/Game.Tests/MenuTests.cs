@@ -434,6 +434,16 @@ public class MenuTests
     }
 
     [Fact]
+    public void EscapeOverACommonUpgradesPanelOnlyClosesIt()
+    {
+        Launch();
+        Play.Do("click Upgrades", "click ScoreIncrease", "wait 0.4", "key escape", "wait 0.5");
+        Assert.Empty(All<UpgradeCommonPanelScript>());
+        Assert.Equal("UpgradePage", Play.Find<Animator>("Scene").CurrentStateName);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void EachCommonUpgradeIsDisabledAtItsMaximum()
     {
         Launch(100000);
