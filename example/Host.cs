@@ -1,5 +1,5 @@
 // The host's commands, one a line, as a player uses the game:
-//   click NAME [N] | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | wait SECONDS | show
+//   click NAME [N] | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | focus off|on | wait SECONDS | show
 // Frames run at 60 a second of simulated time.
 using System;
 using System.Globalization;
@@ -37,6 +37,7 @@ public static class Host
             case "tap": Drag(F(1), F(2), F(1), F(2)); return "";
             case "drag": Drag(F(1), F(2), F(3), F(4)); return "";
             case "key": Input.PressKey(KeyCode.Escape); Wait(Frame); return "";
+            case "focus": Engine.SetFocus(words[1] == "on"); Wait(Frame); return "";
             case "wait": Wait(F(1)); return "";
             case "show": return Show();
             default: return "unknown command: " + line + "\n";

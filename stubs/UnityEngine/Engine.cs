@@ -108,11 +108,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Tells every live behaviour that the application gained or lost the focus.</summary>
+        /// <summary>
+        /// Takes the application to the background (false) or back, as on a phone: every live behaviour gets
+        /// OnApplicationFocus(false) then OnApplicationPause(true), and on return OnApplicationPause(false) then OnApplicationFocus(true).
+        /// </summary>
         public static void SetFocus(bool hasFocus)
         {
-            foreach (var behaviour in Snapshot().OfType<MonoBehaviour>())
-                if (behaviour.IsActiveAndEnabled) Call(behaviour, "OnApplicationFocus", hasFocus);
+            foreach (var method in hasFocus ? new[] { "OnApplicationPause", "OnApplicationFocus" } : new[] { "OnApplicationFocus", "OnApplicationPause" })
+                foreach (var behaviour in Snapshot().OfType<MonoBehaviour>())
+                    if (behaviour.IsActiveAndEnabled) Call(behaviour, method, method == "OnApplicationFocus" ? hasFocus : !hasFocus);
         }
 
         internal static void Awaken(GameObject gameObject)

@@ -101,9 +101,8 @@ public class ControlsTests
         Assert.Null(Play.Find<GameMenuController>("GameMenuPanel"));
         Assert.Equal(GameScope.TimeScale, Time.timeScale);
 
-        Engine.SetFocus(false);
-        Play.Do("wait 1");
-        Assert.NotNull(Play.Find<GameMenuController>("GameMenuPanel"));
+        Play.Do("focus off", "focus on", "wait 1");
+        Assert.Single(Engine.SceneObjects, o => o.name == "GameMenuPanel(Clone)");
         Assert.True(gameScope.GamePause);
         Play.Do("click Restart", "wait 2");
         Assert.NotSame(gameScope, Play.Find<GameScope>());
