@@ -44,9 +44,25 @@ public static class Host
         }
     }
 
-    /// <summary>The nth active object of that name on screen (rows of a list share their children's names).</summary>
+    /// <summary>The nth object of that name on screen (rows of a list share their children's names).</summary>
     private static GameObject Find(string name, int nth = 1)
-        => Engine.SceneObjects.Where(o => o.activeInHierarchy && (o.name == name || o.name == name + "(Clone)")).ElementAtOrDefault(nth - 1);
+        => Engine.SceneObjects.Where(o => (o.name == name || o.name == name + "(Clone)") && OnScreen(o)).ElementAtOrDefault(nth - 1);
+
+    /// <summary>
+    /// Whether the screen shows the object: active, on the page that its parent's animator shows (the menu's "Scene"
+    /// has a state for each of its pages) and, unless only pages count, under no animator that plays a "_hidden" state.
+    /// </summary>
+    private static bool OnScreen(GameObject o, bool pagesOnly = false)
+    {
+        if (!o.activeInHierarchy) return false;
+        for (var t = o.transform; t != null; t = t.parent)
+        {
+            if (!pagesOnly && t.GetComponent<Animator>()?.CurrentStateName?.EndsWith("_hidden") == true) return false;
+            var pages = t.parent?.GetComponent<Animator>();
+            if (pages?.runtimeAnimatorController?.States.Any(s => s.Name == t.name) == true && pages.CurrentStateName != t.name) return false;
+        }
+        return true;
+    }
 
     private static string Click(string name, int nth)
     {
@@ -86,10 +102,10 @@ public static class Host
     public static string Show()
     {
         var text = new StringBuilder("== " + Engine.ActiveScene + "\n");
-        foreach (var o in Engine.SceneObjects.Where(o => o.activeInHierarchy))
+        foreach (var o in Engine.SceneObjects.Where(o => OnScreen(o, true)))
         {
             if (o.GetComponent<Text>() is Text label && label.text.Length > 0) text.AppendLine(o.name + ": " + label.text.Replace("\n", " | "));
-            if (o.GetComponent<Button>() is Button button) text.AppendLine("[" + o.name + "]" + (button.interactable ? "" : " (disabled)"));
+            if (o.GetComponent<Button>() is Button button && OnScreen(o)) text.AppendLine("[" + o.name + "]" + (button.interactable ? "" : " (disabled)"));
             if (o.GetComponent<Slider>() is Slider slider) text.AppendLine(o.name + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
             if (o.GetComponent<Dropdown>() is Dropdown dropdown) text.AppendLine(o.name + " = " + dropdown.options.ElementAtOrDefault(dropdown.value));
             if (o.GetComponent<InputField>() is InputField input) text.AppendLine(o.name + " = " + input.text);

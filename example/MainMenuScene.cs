@@ -17,7 +17,7 @@ public static class MainMenuScene
         var canvas = global::Build.Canvas(out var fadeImage);
         var ui = canvas.transform;
 
-        var scene = global::Build.Ui("Scene", null);
+        var scene = global::Build.Ui("Scene", ui);
         scene.Animate(global::Build.Controller("MainMenuAnimationState", "0 MainPage 0.3; 1 UpgradePage 0.3"));
         var switcher = cameraObject.Add<MenuSwithcer>(s => s.Scene = scene);
 
@@ -35,7 +35,7 @@ public static class MainMenuScene
         upgradeScene.tag = "GameScope";
         upgradeScene.Add<UpgradeSceneController>(u => { u.MoneyText = money; u.Canvas = canvas.GetComponent<Canvas>(); });
 
-        var main = global::Build.Ui("MainPage", ui).transform;
+        var main = global::Build.Ui("MainPage", scene.transform).transform;
         global::Build.Button("Play", main, menu, "StartBattle");
         global::Build.Button("Upgrades", main, switcher, "OpenUpgradeMenu");
         global::Build.Button("Settings", main, menu, "OpenSettings");
@@ -61,7 +61,7 @@ public static class MainMenuScene
         global::Build.Button("SaveLevelFuncShift", cheat.transform, cheat, "SetLevelFuncShift");
         global::Build.Button("SaveLevelFuncLength", cheat.transform, cheat, "SetLevelFuncLength");
 
-        var upgradePage = global::Build.Ui("UpgradePage", ui).transform;
+        var upgradePage = global::Build.Ui("UpgradePage", scene.transform).transform;
         global::Build.Button("Back", upgradePage, switcher, "OpenMainMenu");
         MenuPanels.UpgradePage(upgradePage, assets);
 

@@ -138,6 +138,26 @@ public class MenuTests
     }
 
     [Fact]
+    public void AHiddenButtonIsNotOnScreen()
+    {
+        Launch();
+        Assert.DoesNotContain("[ContinueButton]", Play.Do("show"));
+        Assert.Equal("no button ContinueButton on screen\n", Play.Do("click ContinueButton", "wait 1"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void OnlyThePageTheMenuShowsIsOnScreen()
+    {
+        Launch();
+        var screen = Play.Do("click Upgrades", "show");
+        Assert.Contains("[Back]", screen);
+        Assert.DoesNotContain("[Play]", screen);
+        Assert.Equal("no button Settings on screen\n", Play.Do("click Settings"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void TheMenuSwitcherAllowsOnlyItsTransitions()
     {
         Launch();
