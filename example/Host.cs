@@ -110,7 +110,7 @@ public static class Host
             if (o.GetComponent<Dropdown>() is Dropdown dropdown) text.AppendLine(o.name + " = " + dropdown.options.ElementAtOrDefault(dropdown.value));
             if (o.GetComponent<InputField>() is InputField input) text.AppendLine(o.name + " = " + input.text);
             if (o.GetComponent<Image>() is Image bar && o.name.EndsWith("Bar")) text.AppendLine(o.name + ": " + Math.Round(bar.fillAmount * 100) + "%");
-            if (o.GetComponent<Animator>() is Animator animator && animator.CurrentStateName != null && o.transform is RectTransform)
+            if (o.GetComponent<Animator>() is Animator animator && animator.CurrentStateName != null && (o.transform is RectTransform || o.GetComponent<Vorota>() != null))
                 text.AppendLine(o.name + " <" + animator.CurrentStateName + ">");
             if (o.GetComponent<ITarget>() is ITarget target && !(target is Unit unit && unit.ActionType == ActionType.Wait) && target.GetCurrentHealth() > 0)
                 text.AppendLine(o.name + " at " + target.GetCurrentPosition().x.ToString("0.0", CultureInfo.InvariantCulture) + ", health " + Math.Round(target.GetCurrentHealth()));

@@ -78,6 +78,17 @@ public class ControlsTests
     }
 
     [Fact]
+    public void TheScreenShowsTheGateOpenForAUnitAndClosedBehindIt()
+    {
+        Battle();
+        Play.Do("wait 10", "click CreateSwordsman", "wait 1");
+        Assert.Contains("Gate <Gate_open>", Play.Do("show"));
+        Play.Do("wait 1");
+        Assert.Contains("Gate <Gate_closed>", Play.Do("show"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void DraggingTheFieldMovesTheCameraWithinItsBounds()
     {
         Battle();
