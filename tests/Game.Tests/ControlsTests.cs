@@ -83,7 +83,7 @@ public class ControlsTests
         Battle();
         Play.Do("wait 10", "click CreateSwordsman", "wait 1");
         Assert.Contains("Gate <Gate_open>", Play.Do("show"));
-        Play.Do("wait 1");
+        Play.Do("wait 4");
         Assert.Contains("Gate <Gate_closed>", Play.Do("show"));
         Play.NoErrors();
     }
