@@ -47,6 +47,8 @@ public class GameAssets
                 power, armor, dexterity))
             .ToArray();
         for (var i = 0; i < Enemies.Length; i++) Enemies[i].GetComponent<Unit>().EfficiencyKoef = 10 + 6 * i;
+        for (var i = 1; i < Enemies.Length; i++)
+            Enemies[i].Add<UnitLevel>(l => { l.PowerUpgradeLevel = i; l.ArmorUpgradeLevel = (i + 1) / 2; l.NotInFirstWave = i == 1; });
 
         Levels = Engine.Prefab(Build.Obj("Levels"));
         var stories = new Dictionary<int, string> { { 0, "Story1" }, { 1, "Story2" }, { 2, "Story3" }, { 4, "Story4" } };
@@ -69,7 +71,11 @@ public class GameAssets
         UnitRepository.Add<UnitRepository>(r =>
         {
             r.Units = Enemies;
-            r.UnitLevelsDistribution = new List<UnitLevelsDistributionItem> { new UnitLevelsDistributionItem { levelFrom = 0, Step = 20 } };
+            r.UnitLevelsDistribution = new List<UnitLevelsDistributionItem>
+            {
+                new UnitLevelsDistributionItem { levelFrom = 0, Step = 1 },
+                new UnitLevelsDistributionItem { levelFrom = 1, Step = 20 }
+            };
         });
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Repository;
 using Assets.Scripts.UI;
@@ -75,6 +76,22 @@ public class BattleRulesTests
         level.UseLocalUnits = true;
         level.Enemies = new GameObject[3];
         Assert.Equal(3, Count(45));
+    }
+
+    [Fact]
+    public void TheSecondLevelKeepsItsOrcsForTheSecondWaveAndTheyComeWithTheirLevels()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 1));
+        var gameScope = Play.Battle();
+        Unit[] Orcs() => gameScope.EnemyUnits.OfType<Unit>().Where(u => u.Name == "Orc").ToArray();
+        Play.Do("click Retreat");
+        for (var t = 0; t < 39; t += 3) Play.Do("click CreateSwordsman", "click CreateArcher", "wait 3");
+        Assert.Equal("0", Play.Text("WaveNum"));
+        Assert.Empty(Orcs());
+        Play.Do("wait 9");
+        Assert.Equal("1", Play.Text("WaveNum"));
+        Assert.Equal(3f, Orcs().First().GetArmor());
+        Play.NoErrors();
     }
 
     private static (int kill, int perfect, int level, int total) End(GameScope gameScope, bool victory)

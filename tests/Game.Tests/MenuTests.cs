@@ -251,7 +251,7 @@ public class MenuTests
         var cards = All<UnitInfoModel>();
         Assert.Equal(new[] { "Goblin", "Orc", "Wolf" }, cards.Select(c => c.Name.text));
         Assert.Equal(LocalizationProvider.GetLocalization("OrcDescription"), cards[1].Params.text);
-        Assert.StartsWith("Health: <color=maroon>55</color>\nArmor: <color=maroon>0</color>\nDamage vs unarmored: <color=maroon>8</color>", cards[1].Description.text);
+        Assert.StartsWith("Health: <color=maroon>57</color>\nArmor: <color=maroon>3</color>\nDamage vs unarmored: <color=maroon>10</color>", cards[1].Description.text);
 
         Play.Do("click CloseButton", "wait 0.5", "click History");
         Assert.Empty(All<EnemyInfoPanel>());
