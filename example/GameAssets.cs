@@ -49,6 +49,13 @@ public class GameAssets
         for (var i = 0; i < Enemies.Length; i++) Enemies[i].GetComponent<Unit>().EfficiencyKoef = 10 + 6 * i;
         for (var i = 1; i < Enemies.Length; i++)
             Enemies[i].Add<UnitLevel>(l => { l.PowerUpgradeLevel = i; l.ArmorUpgradeLevel = (i + 1) / 2; l.NotInFirstWave = i == 1; });
+        Set(PlayerUnits[0], u => u.Armor = 10);
+        Set(PlayerUnits[1], u => u.IsClosreDamageReduction = true);
+        Set(PlayerUnits[3], u => u.Armor = 20);
+        Set(Enemies[0], u => u.ArmorDamageKoef = 0.5f);
+        Set(Enemies[2], u => u.IsIncreasedDamageByHealth = true);
+        Set(Enemies[4], u => u.Armor = 10);
+        Set(Enemies[5], u => u.Armor = 20);
 
         Levels = Engine.Prefab(Build.Obj("Levels"));
         var stories = new Dictionary<int, string> { { 0, "Story1" }, { 1, "Story2" }, { 2, "Story3" }, { 4, "Story4" } };
@@ -78,6 +85,8 @@ public class GameAssets
             };
         });
     }
+
+    private static void Set(GameObject prefab, Action<Unit> set) => set(prefab.GetComponent<Unit>());
 
     private static UnitUpgradeStrategyBase Strategy(Type type, string name)
     {

@@ -78,6 +78,24 @@ public class BattleRulesTests
         Assert.Equal(3, Count(45));
     }
 
+    /// <summary>Opens a battle on the first level with the unit saved at upgrade level 0, sends it and returns it.</summary>
+    private static Unit Send(int unit)
+    {
+        var prefab = new GameAssets().PlayerUnits[unit].GetComponent<Unit>();
+        Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SaveUpgrade(prefab); });
+        var gameScope = Play.Battle();
+        Play.Do("wait 12", "click Create" + prefab.Name);
+        return gameScope.PlayerUnits.OfType<Unit>().Single();
+    }
+
+    /// <summary>Runs the battle frame by frame until the target's health changes and returns what it lost.</summary>
+    private static float NextHit(ITarget target)
+    {
+        var health = target.GetCurrentHealth();
+        for (var i = 0; i < 3600 && target.GetCurrentHealth() == health; i++) Play.Do("wait 0.01");
+        return health - target.GetCurrentHealth();
+    }
+
     [Fact]
     public void TheSecondLevelKeepsItsOrcsForTheSecondWaveAndTheyComeWithTheirLevels()
     {
@@ -91,6 +109,35 @@ public class BattleRulesTests
         Play.Do("wait 9");
         Assert.Equal("1", Play.Text("WaveNum"));
         Assert.Equal(3f, Orcs().First().GetArmor());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AGoblinsBladeGlancesOffTheSwordsmansShield()
+    {
+        Assert.Equal(5 * 0.5f * (1 - 0.1f), NextHit(Send(0)), 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AnArchersShotsWeakenAsTheGoblinComesClose()
+    {
+        Send(1);
+        var goblin = Play.Find<GameScope>().EnemyUnits.OfType<Unit>().First();
+        Assert.Equal(new[] { 6f, 6f, 4.5f, 4.5f, 3f }, Enumerable.Range(0, 5).Select(_ => NextHit(goblin)));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AWoundedWolfFightsHarder()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 21));
+        var gameScope = Play.Battle();
+        Play.Do("wait 8");
+        var wolf = gameScope.EnemyUnits.OfType<Unit>().First(u => u.Name == "Wolf");
+        Assert.Equal(1f, wolf.GetDamageByHealthKoef());
+        wolf.DecreaseCurrentHealth(wolf.GetMaxHealth() / 2);
+        Assert.Equal(1.25f, wolf.GetDamageByHealthKoef());
         Play.NoErrors();
     }
 
