@@ -51,7 +51,7 @@ public class GameAssets
             Enemies[i].Add<UnitLevel>(l => { l.PowerUpgradeLevel = i; l.ArmorUpgradeLevel = (i + 1) / 2; l.NotInFirstWave = i == 1; });
         Set(PlayerUnits[0], u => u.Armor = 10);
         Set(PlayerUnits[1], u => u.IsClosreDamageReduction = true);
-        Set(PlayerUnits[3], u => u.Armor = 20);
+        Set(PlayerUnits[3], u => { u.Armor = 20; u.Regeneration = 1; });
         Set(Enemies[0], u => u.ArmorDamageKoef = 0.5f);
         Set(Enemies[2], u => u.IsIncreasedDamageByHealth = true);
         Set(Enemies[4], u => u.Armor = 10);

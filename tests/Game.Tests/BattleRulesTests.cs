@@ -141,6 +141,19 @@ public class BattleRulesTests
         Play.NoErrors();
     }
 
+    [Fact]
+    public void AWoundedSpearmanRegenerates()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        BattleScene.IsTestMode = true;
+        var gameScope = Play.Battle();
+        Play.Do("click CreateSpearman");
+        var spearman = gameScope.PlayerUnits.OfType<Unit>().Single();
+        spearman.DecreaseCurrentHealth(20);
+        Assert.Equal(-1f, NextHit(spearman), 3);
+        Play.NoErrors();
+    }
+
     private static (int kill, int perfect, int level, int total) End(GameScope gameScope, bool victory)
     {
         gameScope.KillScore = 100;
