@@ -1,5 +1,5 @@
 // The host's commands, one a line, as a player uses the game:
-//   click NAME [N] | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | wait SECONDS | show
+//   click NAME [N] | set NAME VALUE | tap X Y | drag X1 Y1 X2 Y2 | key escape | focus off|on | wait SECONDS | show
 // Frames run at 60 a second of simulated time.
 using System;
 using System.Globalization;
@@ -37,15 +37,32 @@ public static class Host
             case "tap": Drag(F(1), F(2), F(1), F(2)); return "";
             case "drag": Drag(F(1), F(2), F(3), F(4)); return "";
             case "key": Input.PressKey(KeyCode.Escape); Wait(Frame); return "";
+            case "focus": Engine.SetFocus(words[1] == "on"); Wait(Frame); return "";
             case "wait": Wait(F(1)); return "";
             case "show": return Show();
             default: return "unknown command: " + line + "\n";
         }
     }
 
-    /// <summary>The nth active object of that name on screen (rows of a list share their children's names).</summary>
+    /// <summary>The nth object of that name on screen (rows of a list share their children's names).</summary>
     private static GameObject Find(string name, int nth = 1)
-        => Engine.SceneObjects.Where(o => o.activeInHierarchy && (o.name == name || o.name == name + "(Clone)")).ElementAtOrDefault(nth - 1);
+        => Engine.SceneObjects.Where(o => (o.name == name || o.name == name + "(Clone)") && OnScreen(o)).ElementAtOrDefault(nth - 1);
+
+    /// <summary>
+    /// Whether the screen shows the object: active, on the page that its parent's animator shows (the menu's "Scene"
+    /// has a state for each of its pages) and, unless only pages count, under no animator that plays a "_hidden" state.
+    /// </summary>
+    private static bool OnScreen(GameObject o, bool pagesOnly = false)
+    {
+        if (!o.activeInHierarchy) return false;
+        for (var t = o.transform; t != null; t = t.parent)
+        {
+            if (!pagesOnly && t.GetComponent<Animator>()?.CurrentStateName?.EndsWith("_hidden") == true) return false;
+            var pages = t.parent?.GetComponent<Animator>();
+            if (pages?.runtimeAnimatorController?.States.Any(s => s.Name == t.name) == true && pages.CurrentStateName != t.name) return false;
+        }
+        return true;
+    }
 
     private static string Click(string name, int nth)
     {
@@ -85,15 +102,15 @@ public static class Host
     public static string Show()
     {
         var text = new StringBuilder("== " + Engine.ActiveScene + "\n");
-        foreach (var o in Engine.SceneObjects.Where(o => o.activeInHierarchy))
+        foreach (var o in Engine.SceneObjects.Where(o => OnScreen(o, true)))
         {
             if (o.GetComponent<Text>() is Text label && label.text.Length > 0) text.AppendLine(o.name + ": " + label.text.Replace("\n", " | "));
-            if (o.GetComponent<Button>() is Button button) text.AppendLine("[" + o.name + "]" + (button.interactable ? "" : " (disabled)"));
+            if (o.GetComponent<Button>() is Button button && OnScreen(o)) text.AppendLine("[" + o.name + "]" + (button.interactable ? "" : " (disabled)"));
             if (o.GetComponent<Slider>() is Slider slider) text.AppendLine(o.name + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
             if (o.GetComponent<Dropdown>() is Dropdown dropdown) text.AppendLine(o.name + " = " + dropdown.options.ElementAtOrDefault(dropdown.value));
             if (o.GetComponent<InputField>() is InputField input) text.AppendLine(o.name + " = " + input.text);
             if (o.GetComponent<Image>() is Image bar && o.name.EndsWith("Bar")) text.AppendLine(o.name + ": " + Math.Round(bar.fillAmount * 100) + "%");
-            if (o.GetComponent<Animator>() is Animator animator && animator.CurrentStateName != null && o.transform is RectTransform)
+            if (o.GetComponent<Animator>() is Animator animator && animator.CurrentStateName != null && (o.transform is RectTransform || o.GetComponent<Vorota>() != null))
                 text.AppendLine(o.name + " <" + animator.CurrentStateName + ">");
             if (o.GetComponent<ITarget>() is ITarget target && !(target is Unit unit && unit.ActionType == ActionType.Wait) && target.GetCurrentHealth() > 0)
                 text.AppendLine(o.name + " at " + target.GetCurrentPosition().x.ToString("0.0", CultureInfo.InvariantCulture) + ", health " + Math.Round(target.GetCurrentHealth()));

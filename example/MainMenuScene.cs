@@ -10,14 +10,15 @@ public static class MainMenuScene
     public static void Build()
     {
         var assets = new GameAssets();
-        var canvas = global::Build.Canvas(out var fadeImage);
-        var ui = canvas.transform;
-
-        var scene = global::Build.Ui("Scene", null);
-        scene.Animate(global::Build.Controller("MainMenuAnimationState", "0 MainPage 0.3; 1 UpgradePage 0.3"));
+        // The camera comes first: the project's script order updates its scripts (MenuSwithcer) before the others'.
         var cameraObject = global::Build.Obj("Camera", null, 0, 0);
         cameraObject.tag = "MainCamera";
         cameraObject.Add<Camera>();
+        var canvas = global::Build.Canvas(out var fadeImage);
+        var ui = canvas.transform;
+
+        var scene = global::Build.Ui("Scene", ui);
+        scene.Animate(global::Build.Controller("MainMenuAnimationState", "0 MainPage 0.3; 1 UpgradePage 0.3"));
         var switcher = cameraObject.Add<MenuSwithcer>(s => s.Scene = scene);
 
         var menuObject = global::Build.Obj("Menu");
@@ -34,7 +35,7 @@ public static class MainMenuScene
         upgradeScene.tag = "GameScope";
         upgradeScene.Add<UpgradeSceneController>(u => { u.MoneyText = money; u.Canvas = canvas.GetComponent<Canvas>(); });
 
-        var main = global::Build.Ui("MainPage", ui).transform;
+        var main = global::Build.Ui("MainPage", scene.transform).transform;
         global::Build.Button("Play", main, menu, "StartBattle");
         global::Build.Button("Upgrades", main, switcher, "OpenUpgradeMenu");
         global::Build.Button("Settings", main, menu, "OpenSettings");
@@ -60,7 +61,7 @@ public static class MainMenuScene
         global::Build.Button("SaveLevelFuncShift", cheat.transform, cheat, "SetLevelFuncShift");
         global::Build.Button("SaveLevelFuncLength", cheat.transform, cheat, "SetLevelFuncLength");
 
-        var upgradePage = global::Build.Ui("UpgradePage", ui).transform;
+        var upgradePage = global::Build.Ui("UpgradePage", scene.transform).transform;
         global::Build.Button("Back", upgradePage, switcher, "OpenMainMenu");
         MenuPanels.UpgradePage(upgradePage, assets);
 

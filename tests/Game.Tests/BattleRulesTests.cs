@@ -78,6 +78,82 @@ public class BattleRulesTests
         Assert.Equal(3, Count(45));
     }
 
+    /// <summary>Opens a battle on the first level with the unit saved at upgrade level 0, sends it and returns it.</summary>
+    private static Unit Send(int unit)
+    {
+        var prefab = new GameAssets().PlayerUnits[unit].GetComponent<Unit>();
+        Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SaveUpgrade(prefab); });
+        var gameScope = Play.Battle();
+        Play.Do("wait 12", "click Create" + prefab.Name);
+        return gameScope.PlayerUnits.OfType<Unit>().Single();
+    }
+
+    /// <summary>Runs the battle frame by frame until the target's health changes and returns what it lost.</summary>
+    private static float NextHit(ITarget target)
+    {
+        var health = target.GetCurrentHealth();
+        for (var i = 0; i < 3600 && target.GetCurrentHealth() == health; i++) Play.Do("wait 0.01");
+        return health - target.GetCurrentHealth();
+    }
+
+    [Fact]
+    public void TheSecondLevelKeepsItsOrcsForTheSecondWaveAndTheyComeWithTheirLevels()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 1));
+        var gameScope = Play.Battle();
+        Unit[] Orcs() => gameScope.EnemyUnits.OfType<Unit>().Where(u => u.Name == "Orc").ToArray();
+        Play.Do("click Retreat");
+        for (var t = 0; t < 39; t += 3) Play.Do("click CreateSwordsman", "click CreateArcher", "wait 3");
+        Assert.Equal("0", Play.Text("WaveNum"));
+        Assert.Empty(Orcs());
+        Play.Do("wait 9");
+        Assert.Equal("1", Play.Text("WaveNum"));
+        Assert.Equal(3f, Orcs().First().GetArmor());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AGoblinsBladeGlancesOffTheSwordsmansShield()
+    {
+        Assert.Equal(5 * 0.5f * (1 - 0.1f), NextHit(Send(0)), 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AnArchersShotsWeakenAsTheGoblinComesClose()
+    {
+        Send(1);
+        var goblin = Play.Find<GameScope>().EnemyUnits.OfType<Unit>().First();
+        Assert.Equal(new[] { 6f, 6f, 4.5f, 4.5f, 3f }, Enumerable.Range(0, 5).Select(_ => NextHit(goblin)));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AWoundedWolfFightsHarder()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 21));
+        var gameScope = Play.Battle();
+        Play.Do("wait 8");
+        var wolf = gameScope.EnemyUnits.OfType<Unit>().First(u => u.Name == "Wolf");
+        Assert.Equal(1f, wolf.GetDamageByHealthKoef());
+        wolf.DecreaseCurrentHealth(wolf.GetMaxHealth() / 2);
+        Assert.Equal(1.25f, wolf.GetDamageByHealthKoef());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void AWoundedSpearmanRegenerates()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        BattleScene.IsTestMode = true;
+        var gameScope = Play.Battle();
+        Play.Do("click CreateSpearman");
+        var spearman = gameScope.PlayerUnits.OfType<Unit>().Single();
+        spearman.DecreaseCurrentHealth(20);
+        Assert.Equal(-1f, NextHit(spearman), 3);
+        Play.NoErrors();
+    }
+
     private static (int kill, int perfect, int level, int total) End(GameScope gameScope, bool victory)
     {
         gameScope.KillScore = 100;

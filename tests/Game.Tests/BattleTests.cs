@@ -52,6 +52,15 @@ public class BattleTests
     }
 
     [Fact]
+    public void AfterTheTutorialsLastTapHoldPositionPlacesTheFlag()
+    {
+        Play.Launch(firstStart: true);
+        Play.Do("click ContinueButton", "wait 20", "tap 640 400", "wait 5", "tap 640 400", "wait 3", "click HoldPosition", "drag 640 400 700 400");
+        Assert.True(Play.Find<GameScope>().Flag.activeSelf);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void PlayBuildsTheScoreSendsWavesAndLetsThePlayerSendUnits()
     {
         Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
@@ -81,11 +90,10 @@ public class BattleTests
     {
         Play.Launch(() => { Repository.SaveCurrentLevel(Race.People, 0); Repository.SaveMoneyByKillLevel(4); });
         var gameScope = Play.Battle();
-        var gate = Play.Find<Animator>("Gate");
         Play.Do("wait 8", "click CreateSwordsman", "wait 1");
-        Assert.Equal("Gate_open", gate.CurrentStateName);
+        Assert.Contains("Gate <Gate_open>", Play.Do("show"));
         for (var t = 0; t < 60 && gameScope.KillScore == 0; t++) Play.Do("wait 1");
-        Assert.Equal("Gate_closed", gate.CurrentStateName);
+        Assert.Contains("Gate <Gate_closed>", Play.Do("show"));
         Assert.Equal(new GameAssets().Enemies[0].GetComponent<Unit>().ScoreByKilling * 1.44f, gameScope.KillScore, 3);
         Play.NoErrors();
     }

@@ -138,6 +138,26 @@ public class MenuTests
     }
 
     [Fact]
+    public void AHiddenButtonIsNotOnScreen()
+    {
+        Launch();
+        Assert.DoesNotContain("[ContinueButton]", Play.Do("show"));
+        Assert.Equal("no button ContinueButton on screen\n", Play.Do("click ContinueButton", "wait 1"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void OnlyThePageTheMenuShowsIsOnScreen()
+    {
+        Launch();
+        var screen = Play.Do("click Upgrades", "show");
+        Assert.Contains("[Back]", screen);
+        Assert.DoesNotContain("[Play]", screen);
+        Assert.Equal("no button Settings on screen\n", Play.Do("click Settings"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void SettingsShowAndSaveTheVolumesAndTheLanguageInTheMenuAndInBattle()
     {
         Launch(setup: () => { Repository.SaveFXVolume(0.3f); Repository.SaveMusicVolume(0.7f); });
@@ -191,7 +211,7 @@ public class MenuTests
         var cards = All<UnitInfoModel>();
         Assert.Equal(new[] { "Goblin", "Orc", "Wolf" }, cards.Select(c => c.Name.text));
         Assert.Equal(LocalizationProvider.GetLocalization("OrcDescription"), cards[1].Params.text);
-        Assert.StartsWith("Health: <color=maroon>55</color>\nArmor: <color=maroon>0</color>\nDamage vs unarmored: <color=maroon>8</color>", cards[1].Description.text);
+        Assert.StartsWith("Health: <color=maroon>57</color>\nArmor: <color=maroon>3</color>\nDamage vs unarmored: <color=maroon>10</color>", cards[1].Description.text);
 
         Play.Do("click CloseButton", "wait 0.5", "click History");
         Assert.Empty(All<EnemyInfoPanel>());
@@ -385,6 +405,16 @@ public class MenuTests
         Money(400);
         Play.Do("click CloseStore", "wait 0.5", "click CloseButton", "wait 0.5", "click VillageHealth", "wait 0.4");
         Assert.Equal("Village health", Child(Play.Find<UpgradeCommonPanelScript>(), "UpgradeName"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void EscapeOverACommonUpgradesPanelOnlyClosesIt()
+    {
+        Launch();
+        Play.Do("click Upgrades", "click ScoreIncrease", "wait 0.4", "key escape", "wait 0.5");
+        Assert.Empty(All<UpgradeCommonPanelScript>());
+        Assert.Equal("UpgradePage", Play.Find<Animator>("Scene").CurrentStateName);
         Play.NoErrors();
     }
 
