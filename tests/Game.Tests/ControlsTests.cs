@@ -66,7 +66,7 @@ public class ControlsTests
         Play.Do("click CreateSwordsman", "click Retreat", "wait 5");
         Assert.Equal(gameScope.GetPlayerRetreatPoint(), Army(gameScope).Single().GetCurrentPosition().x);
         Play.Do("click CreateMonk");
-        Assert.Contains(Army(gameScope), u => u is Healer);
+        Assert.Contains("Monk(Clone) at -12.0", Play.Do("show"));
         Play.NoErrors();
     }
 

@@ -107,6 +107,8 @@ namespace Assets.Scripts
                 var moveTarget = obj.GetMoveTarget();
                 if (moveTarget != null)
                     obj.MoveMode(moveTarget.Value, true);
+                else
+                    obj.Stay();
             }
 
             return obj;
