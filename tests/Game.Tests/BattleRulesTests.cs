@@ -222,9 +222,7 @@ public class BattleRulesTests
         float Hit()
         {
             if (!swordsman.Targets.Contains(target)) swordsman.Targets.Insert(0, target);
-            var before = target.Health;
-            while (target.Health == before) Play.Do("wait 0.1");
-            return before - target.Health;
+            return NextHit(target);
         }
         var normal = Hit();
         var x = 640 + (swordsman.GetCurrentPosition().x - Camera.main.transform.position.x) * 72;
