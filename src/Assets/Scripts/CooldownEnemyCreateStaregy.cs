@@ -242,7 +242,7 @@ namespace Assets.Scripts
             if (_wavesKoefs == null || !_wavesKoefs.Any()) return 1;
             if (_wavesNum > _wavesKoefs.Length - 1)
             {
-                var preLastKoef = _wavesKoefs[_wavesKoefs.Length - 2];
+                var preLastKoef = _wavesKoefs[Math.Max(_wavesKoefs.Length - 2, 0)];
                 var lastKoef = _wavesKoefs[_wavesKoefs.Length - 1];
                 var statisticWave = lastKoef + (lastKoef - preLastKoef) * (_wavesNum - (_wavesKoefs.Length - 1));
                 return statisticWave;

@@ -85,7 +85,7 @@ namespace Assets.Scripts
                     _currentUnitInWaveId = 0;
                     _executedRepeatCount++;
                     var delta = CalcDeltaCeateTime(_executedRepeatCount, _currentWave.WaveRepeateDeltaInterval);
-                    _currentWaveRepeateInterval = CalculateCreateTimeUseDelta(_currentWaveRepeateInterval, delta);
+                    _currentWaveRepeateInterval = CalculateCreateTimeUseDelta(_currentWave.WaveRepeateInterval, delta);
                     return _currentWaveRepeateInterval;
                 }
                 else if (_executedRepeatCount >= _currentWave.RepeatCount && _currentWaveId == _waves.Length - 1 && _level.Loop)

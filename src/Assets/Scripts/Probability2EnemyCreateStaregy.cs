@@ -254,7 +254,7 @@ namespace Assets.Scripts
 
             if (_wavesNum > _wavesKoefs.Length - 1)
             {
-                float y0 = this._wavesKoefs[_wavesKoefs.Length - 2];
+                float y0 = this._wavesKoefs[Math.Max(_wavesKoefs.Length - 2, 0)];
                 float y1 = this._wavesKoefs[_wavesKoefs.Length - 1];
                 float slope = y1 - y0;
                 return y1 + slope*(_wavesNum - (_wavesKoefs.Length - 1));

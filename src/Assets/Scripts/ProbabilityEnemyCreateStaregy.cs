@@ -11,6 +11,7 @@ namespace Assets.Scripts
         private const double MinProbability = 0.1;
         private const int MaxLevel = 100;
         private const float WidthConst = 3;
+        private const float MinEnemyCreateInterval = 1;
 
         private UnitCreator _unitCreator;
 
@@ -49,7 +50,7 @@ namespace Assets.Scripts
             float widthConst = gameLevel * WidthConst / (float)MaxLevel;
             for (var i = 0; i < enemiesCount; i++)
             {
-                var prob = (1) / Math.Pow(i - matExpect, 2) / widthConst + 1;
+                var prob = 1 / (Math.Pow(i - matExpect, 2) / widthConst + 1);
                 if (prob > MinProbability)
                 {
                     _unitsByProbabilityRanges.Add(new Pair<double, GameObject>(prob, _enemies[i]));
@@ -65,6 +66,7 @@ namespace Assets.Scripts
             {
                 _unitsByProbabilityRanges[i].First += _unitsByProbabilityRanges[i - 1].First;
             }
+            _unitsByProbabilityRanges[_unitsByProbabilityRanges.Count - 1].First = 1;
         }
 
 
@@ -88,7 +90,7 @@ namespace Assets.Scripts
 
             _enemyUnits.Add(enemy.GetComponent<ITarget>());
 
-            _enemyCreateTime = _enemyCreateInterval - _levelDurationTime / (60f);
+            _enemyCreateTime = Math.Max(_enemyCreateInterval - _levelDurationTime / (60f), MinEnemyCreateInterval);
         }
 
         private GameObject GetUnitForCreating()
