@@ -41,7 +41,7 @@ public class DamageHelper
         {
             minusArmor = targetArmor;
         }
-        return 0;
+        return minusArmor;
     }
 
     private static float CalculateDamage(float damage, float targetArmor, float targetHealth, float targetMaxHealth, float restoredHealth)

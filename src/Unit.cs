@@ -390,7 +390,7 @@ public class Unit : MonoBehaviour, ITarget
             CheckPlayerRageAreaEffect();
             HideHealthBarIfNeed();
 
-            if (_isDead && !_readyToDestroy)
+            if (_isDead && !_readyToDestroy && CurrentHealth > 0)
             {
                 _isDead = false;
                 ActionType = ActionType.Move;
@@ -730,7 +730,7 @@ public class Unit : MonoBehaviour, ITarget
             }
         }
         while (MaxTargetCount != 0 && Targets.Count > MaxTargetCount)
-            Targets.RemoveAt(UnityEngine.Random.Range(0, Targets.Count - 1));
+            Targets.RemoveAt(UnityEngine.Random.Range(0, Targets.Count));
     }
 
     private bool InAttackArea(ITarget unit, float endAttackArea)
@@ -766,7 +766,7 @@ public class Unit : MonoBehaviour, ITarget
 
     public static bool IsAlive(ITarget target)
     {
-        return System.Math.Abs(target.GetCurrentHealth()) > 0.01f;
+        return target.GetCurrentHealth() > 0.01f;
     }
 
     private bool FindSingleTarget(ITarget target)
@@ -778,7 +778,7 @@ public class Unit : MonoBehaviour, ITarget
         for (int i = 0; i < apponets.Count; i++)
         {
             ITarget item = apponets[i];
-            if (item == null || item.GetCurrentHealth() == 0)
+            if (item == null || item.GetCurrentHealth() <= 0)
                 continue;
             var inAttackDistance = InAttackDistance(item);
             if (target == null && inAttackDistance || (target != null && target != item && inAttackDistance))
@@ -943,7 +943,7 @@ public class Unit : MonoBehaviour, ITarget
 
     private void AttackMode()
     {
-        if (ActionType != ActionType.Attack && CurrentHealth >= _deadHealth)
+        if (ActionType != ActionType.Fight && CurrentHealth >= _deadHealth)
         {
             SetAnimatorState(ActionType.Fight, _fightSpeedWithEffects);
         }
@@ -978,7 +978,7 @@ public class Unit : MonoBehaviour, ITarget
                             DamageHelper.MakeDamage(t, this, _damageWithEffects, MeatDamageKoef, ArmorDamageKoef, Deceleration, DecelerationDuration);
                         }
 
-                        if (Math.Abs(t.GetCurrentHealth()) < _deadHealth)
+                        if (t.GetCurrentHealth() < _deadHealth)
                         {
                             Targets.RemoveAt(i);
                             continue;
@@ -1069,6 +1069,8 @@ public class Unit : MonoBehaviour, ITarget
         {
             List<ITarget> discordAponents = GetApponents();
             ITarget nearesnTarget = discordAponents.FirstOrDefault();
+            if (nearesnTarget == null)
+                return null;
             float minDistance = Math.Abs(_currentPosition.x - nearesnTarget.GetCurrentPosition().x);
             for (int i = 1; i < discordAponents.Count; i++)
             {

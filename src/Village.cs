@@ -36,7 +36,7 @@ public class Village : MonoBehaviour, ITarget
 
     void Update()
     {
-        if (CurrentHealth == 0)
+        if (CurrentHealth <= 0)
         {
             _gameScope.EndGame(false);
         }
