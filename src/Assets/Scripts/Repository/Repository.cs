@@ -240,6 +240,8 @@ namespace Assets.Scripts.Repository
         public static void Clear()
         {
             PlayerPrefs.DeleteAll();
+            InitSaveModel();
+            InitLevelSaveModel();
         }
 
         private const string IsgameInitialized = "IsGameInitialized";
