@@ -35,7 +35,7 @@ namespace Assets.Scripts.UI
             // MovingSpeedKoef.
             Description.text = string.Format("{0}: <color=maroon>" + Math.Round(unit.Health, 2) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Health))
                 + string.Format("{0}: <color=maroon>" + (unit.Armor == 0 ? "0" : Math.Round(unit.Armor, 2).ToString()) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Armor))
-                + (unit is Healer ? LocalizationProvider.GetLocalization(LocalizationConstants.Healing)
+                + (unit is Healer ? LocalizationProvider.GetLocalization(LocalizationConstants.Healing) + "\n"
                     : string.Format("{0}: <color=maroon>" + Math.Round(unit.GetDamageInfo() * unit.MeatDamageKoef, 2) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.DamageMeat))
                       + string.Format("{0}: <color=maroon>" + Math.Round(unit.GetDamageInfo() * unit.ArmorDamageKoef, 2) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.DamageArmor)))
                 + string.Format("{0}: <color=maroon>" + Math.Round(unit.GetAttackSpeed(), 2) + "</color>\n", LocalizationProvider.GetLocalization(LocalizationConstants.Hit_min))

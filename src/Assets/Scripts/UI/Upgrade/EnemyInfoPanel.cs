@@ -85,8 +85,10 @@ namespace Assets.Scripts.UI.Upgrade
 				unitInfoObject.transform.SetParent(_countainer, false);
 				_unitInfoPanels.Add(unitInfoObject);
 				// Shows the first unitCountInLevel entries of UnitRepository.Units, one per index,
-				// each instantiated so the info model gets its own Unit object.
-				InitUpgradePanelItem(GetUnitInfoModel(unitInfoObject), GameObject.Instantiate(UnitRepository.Units[i]).GetComponent<Unit>());
+				// each instantiated so the info model gets its own Unit object, destroyed once its card is filled.
+				var unit = GameObject.Instantiate(UnitRepository.Units[i]).GetComponent<Unit>();
+				InitUpgradePanelItem(GetUnitInfoModel(unitInfoObject), unit);
+				Destroy(unit.gameObject);
 
 				indent -= deltaY;
 				// Each next panel sits one deltaY lower: -5, -110, -215 for a height of 100.
