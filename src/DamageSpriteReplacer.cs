@@ -25,7 +25,7 @@ public class DamageSpriteReplacer : SpriteReplacerBase
 
             for (int i = 0; i < DamageSteps.Length - 1; i++)
             {
-                if (damage > DamageSteps[i] && damage < DamageSteps[i + 1])
+                if (damage >= DamageSteps[i] && damage < DamageSteps[i + 1])
                 {
                     ChangeSprite(i);
                     return;

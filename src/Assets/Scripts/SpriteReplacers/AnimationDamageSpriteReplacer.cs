@@ -24,12 +24,17 @@ namespace Assets.Scripts.SpriteReplacers
             float damage = unit.GetDamagePerSecondWithoutWeapon();
             for (int i = 0; i < DamageSteps.Length - 1; i++)
             {
-                if (damage > DamageSteps[i] && damage < DamageSteps[i + 1])
+                if (damage >= DamageSteps[i] && damage < DamageSteps[i + 1])
                 {
                     _spriteCollection = SpriteCollections[i];
                     _spriteCount = SpriteCollections[i].Sprites.Length;
                     break;
                 }
+            }
+            if (_spriteCollection == null)
+            {
+                _spriteCollection = SpriteCollections[damage < DamageSteps[0] ? 0 : SpriteCollections.Length - 1];
+                _spriteCount = _spriteCollection.Sprites.Length;
             }
         }
 
