@@ -24,7 +24,7 @@ public class Chit : MonoBehaviour
     public void SetLevelPointBySec()
     {
         var levelInfo = Repository.GetLevelInfo(StaticParams.SelectedLevel.Value);
-        var val = System.Convert.ToSingle(LevelPointBySecInput.text);
+        float.TryParse(LevelPointBySecInput.text, out var val);
         if (val != 0)
         {
             Repository.SaveLevel(levelInfo.Level, levelInfo.IsPerfect, val, levelInfo.FuncShift, levelInfo.FuncLength);
@@ -34,7 +34,7 @@ public class Chit : MonoBehaviour
     public void SetLevelFuncShift()
     {
         var levelInfo = Repository.GetLevelInfo(StaticParams.SelectedLevel.Value);
-        var val = System.Convert.ToSingle(LevelFuncShiftInput.text);
+        float.TryParse(LevelFuncShiftInput.text, out var val);
         if (val != 0)
         {
             Repository.SaveLevel(levelInfo.Level, levelInfo.IsPerfect, levelInfo.LevelPointInSec, val, levelInfo.FuncLength);
@@ -44,7 +44,7 @@ public class Chit : MonoBehaviour
     public void SetLevelFuncLength()
     {
         var levelInfo = Repository.GetLevelInfo(StaticParams.SelectedLevel.Value);
-        var val = System.Convert.ToSingle(LevelFuncLengthtInput.text);
+        float.TryParse(LevelFuncLengthtInput.text, out var val);
         if (val != 0)
         {
             Repository.SaveLevel(levelInfo.Level, levelInfo.IsPerfect, levelInfo.LevelPointInSec, levelInfo.FuncShift, val);
