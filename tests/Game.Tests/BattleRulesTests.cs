@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Repository;
+using Assets.Scripts.SpriteReplacers;
 using Assets.Scripts.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -40,8 +41,11 @@ public class BattleRulesTests
     public void DamageFollowsArmourKoefsDistanceAndHealthLimits()
     {
         Assert.Equal(20f, Hit(new Target(), 10));
-        Assert.Equal(4f, Hit(new Target { Armor = 20 }, 10), 3);
+        var armoured = new Target { Armor = 20 };
+        Assert.Equal(4f, Hit(armoured, 10), 3);
+        Assert.Equal(19.95f, armoured.Armor, 3);
         Assert.Equal(5f, Hit(new Target { Health = 5 }, 10));
+        Assert.False(Unit.IsAlive(new Target { Health = -5 }));
         Assert.Equal(10f, Hit(new Target(), 10, 0.5f, true));
         Assert.Equal(15f, Hit(new Target(), 10, 1.5f, true));
         Assert.Equal(20f, Hit(new Target(), 10, 2.5f, true));
@@ -109,6 +113,64 @@ public class BattleRulesTests
         Play.Do("wait 9");
         Assert.Equal("1", Play.Text("WaveNum"));
         Assert.Equal(3f, Orcs().First().GetArmor());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ALevelWithOneWaveKoefKeepsItForTheNextWaves()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 1));
+        Engine.RegisterScene("GameGood", () =>
+        {
+            BattleScene.Build();
+            Play.Find<GameScope>().Levels.GetComponent<LevelRepository>().Levels[1].GetComponent<Level>().WavesKoefs = new[] { 1f };
+        });
+        Play.Battle();
+        Play.Do("wait 50");
+        Assert.Equal("1", Play.Text("WaveNum"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void TheProbabilityStrategyPicksTheLevelsEnemiesAtLeastASecondApart()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        var gameScope = Play.Battle();
+        var created = new List<ITarget>();
+        var strategy = new ProbabilityEnemyCreateStaregy(new GameAssets().Enemies.ToList(), Vector3.zero, gameScope, created, 2, Play.Find<Boss>(), 10);
+        strategy.CreateIfNeed(180);
+        strategy.CreateIfNeed(0.5f);
+        Assert.Single(created);
+        for (var i = 0; i < 10000 && created.Count < 30; i++) strategy.CreateIfNeed(0.02f);
+        Assert.Equal(30, created.Count);
+        Assert.All(created, enemy => Assert.Contains(((Unit)enemy).Name, new[] { "Goblin", "Orc", "Wolf" }));
+        Play.NoErrors();
+    }
+
+    /// <summary>The name of the sprite that a swordsman's damage sprite replacer with these steps shows first.</summary>
+    private static string DamageSprite(System.Func<float, float[]> steps)
+    {
+        var prefab = new GameAssets().PlayerUnits[0];
+        var damage = Object.Instantiate(prefab).GetComponent<Unit>().GetDamagePerSecondWithoutWeapon();
+        prefab.Add<AnimationDamageSpriteReplacer>(r =>
+        {
+            r.Object = Build.Obj("Body", prefab.transform).Add<SpriteRenderer>().gameObject;
+            r.SpriteCollections = new[] { "Swing", "StrongSwing" }
+                .Select(name => Build.Obj(name, prefab.transform).Add<SpriteCollection>(c => c.Sprites = new[] { Build.Sprite(name) })).ToArray();
+            r.DamageSteps = steps(damage);
+        });
+        var replacer = Object.Instantiate(prefab).GetComponent<AnimationDamageSpriteReplacer>();
+        replacer.SetNextSprite();
+        return replacer.Object.GetComponent<SpriteRenderer>().sprite.name;
+    }
+
+    [Fact]
+    public void TheDamageSpritesFollowTheStepsFromTheFirstOnAndPastTheLast()
+    {
+        Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
+        Play.Battle();
+        Assert.Equal("Swing", DamageSprite(damage => new[] { damage, damage * 2 }));
+        Assert.Equal("StrongSwing", DamageSprite(damage => new[] { damage / 3, damage / 2 }));
         Play.NoErrors();
     }
 
@@ -199,7 +261,7 @@ public class BattleRulesTests
     }
 
     [Fact]
-    public void TheHealthBarsFollowTheVillageAndTheBoss()
+    public void TheHealthBarsFollowTheVillageAndTheBossAndAVillageBelowZeroLoses()
     {
         Play.Launch(() => Repository.SaveCurrentLevel(Race.People, 0));
         var village = Play.Battle().GetPlayerMainUnit();
@@ -208,6 +270,10 @@ public class BattleRulesTests
         boss.DecreaseCurrentHealth(boss.GetMaxHealth() / 2);
         Assert.Equal(0.75f, Play.Find<Image>("VillageHealthBar").fillAmount);
         Assert.Equal(0.5f, Play.Find<Image>("BossHealthBar").fillAmount);
+
+        village.DecreaseCurrentHealth(village.GetMaxHealth());
+        Play.Do("wait 1");
+        Assert.Equal(LocalizationProvider.GetLocalization(LocalizationConstants.Defeat), Play.Find<EndGamePanelController>().Text.text);
         Play.NoErrors();
     }
 

@@ -208,6 +208,7 @@ public class MenuTests
     {
         Launch(setup: () => Repository.SaveCurrentLevel(Race.People, 40));
         Play.Do("click EnemyInfo", "wait 0.4");
+        Assert.Empty(All<Unit>());
         var cards = All<UnitInfoModel>();
         Assert.Equal(new[] { "Goblin", "Orc", "Wolf" }, cards.Select(c => c.Name.text));
         Assert.Equal(LocalizationProvider.GetLocalization("OrcDescription"), cards[1].Params.text);
@@ -217,6 +218,16 @@ public class MenuTests
         Assert.Empty(All<EnemyInfoPanel>());
         Assert.Single(All<HistoryController>());
         Play.NoErrors();
+    }
+
+    [Fact]
+    public void ClearingTheSaveForgetsTheUnlockedUnitsAndLevels()
+    {
+        Repository.SaveUpgrade(new GameAssets().PlayerUnits[2].GetComponent<Unit>());
+        Repository.SaveLevel(5, true, 50, 1.5f, 2.2f);
+        Repository.Clear();
+        Assert.False(Repository.IsUnitUnlocked("Monk"));
+        Assert.False(Repository.GetLevelInfo(5).IsPerfect);
     }
 
     [Fact]
