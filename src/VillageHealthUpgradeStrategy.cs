@@ -19,7 +19,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
   {
     var level = GetCurrentLevel();
 
-    return GetVillageHealth(300, level);
+    return GetVillageHealth(StaticParams.VillageStartHealth, level);
   }
 
   private static float GetVillageHealth(float health, int level)
@@ -34,7 +34,7 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
   public override float GetNextValue()
   {
     var nextLevel = GetCurrentLevel() + 1;
-    return GetVillageHealth(300, nextLevel);
+    return GetVillageHealth(StaticParams.VillageStartHealth, nextLevel);
   }
 
   public override int GetUpgradePrice()
@@ -69,12 +69,12 @@ public class VillageHealthUpgradeStrategy : CommonUpgradeStrategyBase
   public override string GetDescription()
   {
     var level = GetCurrentLevel();
-    var currentValue = GetVillageHealth(300, level);
+    var currentValue = GetVillageHealth(StaticParams.VillageStartHealth, level);
     if (GetCurrentLevel() == MaxLevel)
       return string.Format(LocalizationProvider.GetLocalization(MaxLevelDescription),
         MenuHelper.GetColorText(currentValue));
 
-    var nextValue = GetVillageHealth(300, level + 1);
+    var nextValue = GetVillageHealth(StaticParams.VillageStartHealth, level + 1);
     return string.Format(LocalizationProvider.GetLocalization(Description), MenuHelper.GetColorText(currentValue),
       MenuHelper.GetGreenText(nextValue - currentValue, "+"));
   }

@@ -51,7 +51,7 @@ namespace Assets.Scripts
 
             var eee = "";
             var lvls = gameScope.Levels.GetComponent<LevelRepository>().Levels;
-            for (int i = 0; i < 98; i++)
+            for (int i = 0; i < StaticParams.MaxLevel; i++)
             {
                 var points = lvls[i].GetComponent<Level>().LevelPointsInSec / 23;
                 var args = InitUnitCountInLevel(i, currentLevel, _gameScope.GetUnitLevelsDistribution());

@@ -250,7 +250,7 @@ namespace Assets.Scripts
                         var villageHealthUpgradeStrategy = new VillageHealthUpgradeStrategy();
                         villageHealthUpgradeStrategy.InitCurrentValue();
 
-                        MoneyByKillKoef = 1f;
+                        MoneyByKillKoef = StaticParams.MoneyByKillKoef;
                         var moneyByKillUpgradeStrategy = new MoneyByKillUpgradeStrategy();
                         moneyByKillUpgradeStrategy.InitCurrentValue();
 

@@ -18,7 +18,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
     {
       var level = GetCurrentLevel();
 
-      return CalcValue(1, level);
+      return CalcValue(StaticParams.MoneyByKillKoef, level);
     }
 
     private static float CalcValue(float moneyByKillLevel, int level)
@@ -29,7 +29,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
     public override float GetNextValue()
     {
       var nextLevel = GetCurrentLevel() + 1;
-      return CalcValue(1, nextLevel);
+      return CalcValue(StaticParams.MoneyByKillKoef, nextLevel);
     }
 
     public override int GetUpgradePrice()
@@ -63,12 +63,12 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
 
     public override string GetDescription()
     {
-      var currentValue = GetCurrentValue() - 1;
+      var currentValue = GetCurrentValue() - StaticParams.MoneyByKillKoef;
       if (GetCurrentLevel() == MaxLevel)
         return string.Format(LocalizationProvider.GetLocalization(MaxLevelDescription),
           MenuHelper.GetColorText(currentValue * 100, "+", "%"));
 
-      var nextValue = GetNextValue() - 1;
+      var nextValue = GetNextValue() - StaticParams.MoneyByKillKoef;
       return string.Format(LocalizationProvider.GetLocalization(Description),
         MenuHelper.GetColorText(currentValue * 100, "", "%"),
         MenuHelper.GetGreenText((nextValue - currentValue) * 100, "+", "%"));

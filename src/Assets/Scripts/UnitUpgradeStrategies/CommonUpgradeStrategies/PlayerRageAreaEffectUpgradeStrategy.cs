@@ -49,9 +49,9 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
     {
       if (null == level)
       {
-        return 1 + Repository.Repository.GetPlayerRageAreaEffectLevel();
+        return AttackCount + Repository.Repository.GetPlayerRageAreaEffectLevel();
       }
-      return 1 + level.Value;
+      return AttackCount + level.Value;
     }
 
     public override bool IsNotMaxLevel()

@@ -27,7 +27,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
     {
       var level = GetCurrentLevel();
 
-      return GetScoreIncreaseTime(0.66f, level);
+      return GetScoreIncreaseTime(StaticParams.ScoreIncreaseTime, level);
     }
 
     public int GetScoreByAds()
@@ -44,7 +44,7 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
     public override float GetNextValue()
     {
       var nextLevel = GetCurrentLevel() + 1;
-      return GetScoreIncreaseTime(0.66f, nextLevel);
+      return GetScoreIncreaseTime(StaticParams.ScoreIncreaseTime, nextLevel);
     }
 
     public override int GetUpgradePrice()
