@@ -62,27 +62,23 @@ public class Boss : MonoBehaviour, ITarget
         difficultyPointsList.Add(new KeyValuePair<int, int>(60, 10));
         difficultyPointsList.Add(new KeyValuePair<int, int>(80, 20));
 
-        var segmentsList = difficultyPointsList;
-
         var summ = 0;
-        for (var a = 0; a < segmentsList.Count; a++)
+        for (var a = 0; a < difficultyPointsList.Count; a++)
         {
-            var segment = segmentsList[a];
+            var segment = difficultyPointsList[a];
             var upBorder = segment.Key;
-            var prevUpBorder = a == 0 ? 0 : segmentsList[a - 1].Key;
+            var prevUpBorder = a == 0 ? 0 : difficultyPointsList[a - 1].Key;
             var diffKoefficient = segment.Value;
             if (levelIndex >= upBorder)
             {
                 var levelsInSegment = a == 0 ? 0 : upBorder - prevUpBorder;
-                var actualLevels = levelsInSegment;
-                summ += SegmentSize * diffKoefficient * actualLevels;
+                summ += SegmentSize * diffKoefficient * levelsInSegment;
             }
             else
             {
                 var levelsInSegment = a == 0 ? levelIndex : levelIndex - prevUpBorder;
-                var actualLevels = levelsInSegment;
                 var actualKoef = (a == 0 ? 1 : diffKoefficient);
-                summ += SegmentSize * actualKoef * actualLevels;
+                summ += SegmentSize * actualKoef * levelsInSegment;
             }
             if (levelIndex <= upBorder)
             {
@@ -169,8 +165,7 @@ public class Boss : MonoBehaviour, ITarget
 
     public void SetBossCallState()
 	{
-        var callA = 0;
-		_animator.SetInteger (_stateAnimatorVariable, callA);
+		_animator.SetInteger (_stateAnimatorVariable, 0);
 	}
 
 	public void SetStayState()

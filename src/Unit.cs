@@ -971,14 +971,13 @@ public class Unit : MonoBehaviour, ITarget
                 {
                     if (AttackType != AttackType.Shot)
                     {
-                        ITarget t = target;
-                        if (AdditionalAttackCondition(t))
+                        if (AdditionalAttackCondition(target))
                         {
                             AdditionaAttackAction();
-                            DamageHelper.MakeDamage(t, this, _damageWithEffects, MeatDamageKoef, ArmorDamageKoef, Deceleration, DecelerationDuration);
+                            DamageHelper.MakeDamage(target, this, _damageWithEffects, MeatDamageKoef, ArmorDamageKoef, Deceleration, DecelerationDuration);
                         }
 
-                        if (t.GetCurrentHealth() < _deadHealth)
+                        if (target.GetCurrentHealth() < _deadHealth)
                         {
                             Targets.RemoveAt(i);
                             continue;
@@ -1103,8 +1102,7 @@ public class Unit : MonoBehaviour, ITarget
             }
         }
 
-        float v = GetAttackPoint().x;
-        return new NullableFloat(v);
+        return new NullableFloat(GetAttackPoint().x);
     }
 
     protected Vector2 GetAttackPoint()

@@ -160,7 +160,7 @@ public class ViewDrag : MonoBehaviour
         {
             _dragging = true;
             var selectorPosition = new Vector3(transform.position.x, AreaSelector.transform.position.y, AreaSelector.transform.position.z);
-            _areaSelectorInstance = (GameObject) Instantiate(AreaSelector, selectorPosition, new Quaternion());
+            _areaSelectorInstance = Instantiate(AreaSelector, selectorPosition, new Quaternion());
             ISAreaSelectorActivated = true;
             _areaSelectorInstance.transform.localScale = new Vector3(FieldSize * _areaSelectorInstance.transform.localScale.x, _areaSelectorInstance.transform.localScale.y);
             _distance = Vector3.Distance(_areaSelectorInstance.transform.position, Camera.main.transform.position);

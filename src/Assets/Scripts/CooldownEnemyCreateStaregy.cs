@@ -75,8 +75,7 @@ namespace Assets.Scripts
 
         private float GetMaxUnitPrice(bool logOn, System.IO.StreamWriter sw, float levelPointsInSec)
         {
-            var it = _gameScope.ObjectPooler.PeekEnemy(0);
-            var h = it.GetUnitEfficiency();
+            var h = _gameScope.ObjectPooler.PeekEnemy(0).GetUnitEfficiency();
             if (logOn)
             {
                 float i = h / levelPointsInSec;
@@ -149,8 +148,7 @@ namespace Assets.Scripts
                 {
                     if(component.NotInFirstWave) _unitsNotInFirstWave.Add(i);
                 }
-                var u = unit;
-                var unitEfficiency = u.GetUnitEfficiency();
+                var unitEfficiency = unit.GetUnitEfficiency();
                 if (unitEfficiency / _pointBySec > _maxUnitWaitTime)
                 {
                     unitEfficiency = _maxUnitWaitTime * _pointBySec;
@@ -200,8 +198,7 @@ namespace Assets.Scripts
             }
             var minCooldown = units.Min(c => c.Value);
             var keyValuePair = units.First(c => c.Value == minCooldown);
-            var unitIdForCreation = keyValuePair.Key;
-            _unitIdForCreation = unitIdForCreation;
+            _unitIdForCreation = keyValuePair.Key;
             return true;
         }
 
@@ -244,8 +241,7 @@ namespace Assets.Scripts
             {
                 var preLastKoef = _wavesKoefs[Math.Max(_wavesKoefs.Length - 2, 0)];
                 var lastKoef = _wavesKoefs[_wavesKoefs.Length - 1];
-                var statisticWave = lastKoef + (lastKoef - preLastKoef) * (_wavesNum - (_wavesKoefs.Length - 1));
-                return statisticWave;
+                return lastKoef + (lastKoef - preLastKoef) * (_wavesNum - (_wavesKoefs.Length - 1));
             }
             return _wavesKoefs[_wavesNum];
         }

@@ -762,8 +762,7 @@ namespace Assets.Scripts
             }
             else
             {
-                var score1 = score + value;
-                Score = Encoder.Base64Encode(score1.ToString());
+                Score = Encoder.Base64Encode((score + value).ToString());
             }
         }
 

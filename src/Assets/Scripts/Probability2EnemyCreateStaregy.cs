@@ -115,7 +115,7 @@ namespace Assets.Scripts
                 if (kLevel >= item.levelFrom)
                 {
                     var mod = kLevel - item.levelFrom;
-                    int step = (int)Math.Truncate((double)mod / (double)item.Step);
+                    int step = (int)Math.Truncate((double)mod / item.Step);
                     maxCountStrongestUnitForSecondWave = mod - step*item.Step;
                     unitCountInLevel += step;
                     kLevel = item.levelFrom;
@@ -153,15 +153,14 @@ namespace Assets.Scripts
                 {
                     _unitsNotInFirstWave.Add(i);
                 }
-                var ht = un;
-                var k = ht.GetUnitEfficiency();
+                var k = un.GetUnitEfficiency();
 
                 float divisionFoef = GetDevisionFoef(i);
 
                 int f = _unitCountInLevel - 1;
                 f = f == 0 ? 1 : f;
-                float doubleN = ((float) (levelInfo.GetFuncLength()/f)) * i;
-                float prob = (float)((1d / (2d * Math.Sqrt(2d * Math.PI))* Math.Pow(Math.E, -(Math.Pow(doubleN - levelInfo.GetFuncShift(), 2) / 2d * 2d)))*5d) * ht.ProbabilityKoef;
+                float doubleN = levelInfo.GetFuncLength()/f * i;
+                float prob = (float)((1d / (2d * Math.Sqrt(2d * Math.PI))* Math.Pow(Math.E, -(Math.Pow(doubleN - levelInfo.GetFuncShift(), 2) / 2d * 2d)))*5d) * un.ProbabilityKoef;
                 _probabilitySum += prob;
 
                 _unitsByProbabilityRanges.Add(new Pair<float, UnitProbInfo>(_probabilitySum, new UnitProbInfo { UnitId = i, Probability = prob, StartProbability = prob }));

@@ -68,8 +68,7 @@ namespace Assets.Scripts.GameObjects
             unitStartPoint.z = 0f;
             y += unitStartPoint.y;
 
-            var position = new Vector2(isPlayer ? unitStartPoint.x - startDelta : unitStartPoint.x + startDelta, y);
-            return position;
+            return new Vector2(isPlayer ? unitStartPoint.x - startDelta : unitStartPoint.x + startDelta, y);
         }
 
         private static int GetSortingOrder(float z)
