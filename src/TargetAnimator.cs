@@ -19,8 +19,8 @@ public class TargetAnimator : IAddinionalAnimator
             }
 
             var particleEffect = _unit.ParticleEffectInstance;
-            var target1 = target.GetCurrentPosition();
-            particleEffect.transform.position = new Vector2(target1.x, target1.y);
+            var targetPosition = target.GetCurrentPosition();
+            particleEffect.transform.position = new Vector2(targetPosition.x, targetPosition.y);
             particleEffect.Play();
         }
     }

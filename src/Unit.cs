@@ -1217,19 +1217,19 @@ public class Unit : MonoBehaviour, ITarget
         int count = deacelerationEffects.Count;
         if (count == 0)
             return effectK;
-        int s = 0;
+        int effectsOnUnitCount = 0;
         for (int i = 0; i < deacelerationEffects.Count; i++)
         {
             if (deacelerationEffects[i].IsUnitInArea(this))
             {
-                if (s == 0)
+                if (effectsOnUnitCount == 0)
                 {
                     effectK = deacelerationEffects[i].GetValue();
                 }
-                s++;
+                effectsOnUnitCount++;
             }
         }
-        if (s > 1)
+        if (effectsOnUnitCount > 1)
         {
             effectK /= count;
         }

@@ -49,18 +49,18 @@ namespace Assets.Scripts
             BossCallAction = bossCallAction;
             _enemyCreateTime = 0f;
 
-            var eee = "";
+            var levelsLog = "";
             var lvls = gameScope.Levels.GetComponent<LevelRepository>().Levels;
             for (int i = 0; i < StaticParams.MaxLevel; i++)
             {
                 var points = lvls[i].GetComponent<Level>().LevelPointsInSec / 23;
                 var args = InitUnitCountInLevel(i, currentLevel, _gameScope.GetUnitLevelsDistribution());
                 var unitCountInLevel = args.UnitCountInLevel;
-                var ssss = _enemies.GetRange(0, unitCountInLevel).Where(u => u.GetComponent<Unit>().GetUnitEfficiency() / points < _levelMinCooldown);
-                var ffff = _enemies.GetRange(0, unitCountInLevel).Where(u => u.GetComponent<Unit>().GetUnitEfficiency() / points >= _levelMinCooldown);
-                eee += "Ó" + i + " " + ssss.Count() + " " + ffff.Count() + "\n";
+                var droppedUnits = _enemies.GetRange(0, unitCountInLevel).Where(u => u.GetComponent<Unit>().GetUnitEfficiency() / points < _levelMinCooldown);
+                var keptUnits = _enemies.GetRange(0, unitCountInLevel).Where(u => u.GetComponent<Unit>().GetUnitEfficiency() / points >= _levelMinCooldown);
+                levelsLog += "Ó" + i + " " + droppedUnits.Count() + " " + keptUnits.Count() + "\n";
             }
-            Debug.Log(eee);
+            Debug.Log(levelsLog);
             var levelArgs = InitUnitCountInLevel(_gameLevel, currentLevel, _gameScope.GetUnitLevelsDistribution());
             _unitCountInLevel = levelArgs.UnitCountInLevel;
             var levelInfo = Repository.Repository.GetLevelInfo(_gameLevel);
@@ -75,23 +75,23 @@ namespace Assets.Scripts
 
         private float GetMaxUnitPrice(bool logOn, System.IO.StreamWriter sw, float levelPointsInSec)
         {
-            var h = _gameScope.ObjectPooler.PeekEnemy(0).GetUnitEfficiency();
+            var max = _gameScope.ObjectPooler.PeekEnemy(0).GetUnitEfficiency();
             if (logOn)
             {
-                float i = h / levelPointsInSec;
-                sw.WriteLine("\t \t \t" + 0 + "\t \t" + h.ToString("#.##") + "\t" + i.ToString("#.##") + "\t" + (i / 1.3).ToString("#.##"));
+                float maxPointBySec = max / levelPointsInSec;
+                sw.WriteLine("\t \t \t" + 0 + "\t \t" + max.ToString("#.##") + "\t" + maxPointBySec.ToString("#.##") + "\t" + (maxPointBySec / 1.3).ToString("#.##"));
             }
             for (int i = 1; i < _unitCountInLevel; i++)
             {
-                var temp = _gameScope.ObjectPooler.PeekEnemy(i).GetUnitEfficiency();
+                var val = _gameScope.ObjectPooler.PeekEnemy(i).GetUnitEfficiency();
                 if (logOn)
                 {
-                    float pointBySec = temp / levelPointsInSec;
-                    sw.WriteLine("\t \t \t" + i + "\t \t" + temp.ToString("#.##") + "\t" + pointBySec.ToString("#.##") + "\t" + (pointBySec / 1.3).ToString("#.##"));
+                    float pointBySec = val / levelPointsInSec;
+                    sw.WriteLine("\t \t \t" + i + "\t \t" + val.ToString("#.##") + "\t" + pointBySec.ToString("#.##") + "\t" + (pointBySec / 1.3).ToString("#.##"));
                 }
-                if (h < temp) h = temp;
+                if (max < val) max = val;
             }
-            return h;
+            return max;
         }
 
         public static UnitCountInLevelModel InitUnitCountInLevel(int gameLevelIndex, Level currentLevel, List<UnitLevelsDistributionItem> unitLevelsDistribution)
@@ -113,11 +113,11 @@ namespace Assets.Scripts
                 {
                     var levelDelta = currentGameLevelIndex - item.levelFrom;
 
-                    var g = (int)System.Math.Truncate((double)(levelDelta) / item.Step);
+                    var stepCount = (int)System.Math.Truncate((double)(levelDelta) / item.Step);
 
-                    step = levelDelta - g * item.Step;
+                    step = levelDelta - stepCount * item.Step;
 
-                    unitCountInlevel += g;
+                    unitCountInlevel += stepCount;
 
                     currentGameLevelIndex = item.levelFrom;
                 }
@@ -306,7 +306,7 @@ namespace Assets.Scripts
             }
         }
 
-        public void CreateTextUnit()
+        public void CreateTestUnit()
         {
         }
     }

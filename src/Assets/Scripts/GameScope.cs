@@ -720,7 +720,7 @@ namespace Assets.Scripts
 
         public void CreateTestUnit()
         {
-            _probabilityEnemyCreateStaregy.CreateTextUnit();
+            _probabilityEnemyCreateStaregy.CreateTestUnit();
             Debug.Log("CreateTestUnit " + (++_createdTestUnitCount));
         }
 

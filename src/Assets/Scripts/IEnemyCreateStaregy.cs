@@ -14,7 +14,7 @@ namespace Assets.Scripts
         /// <summary>
         /// Спавнит тестовый юнит
         /// </summary>
-        void CreateTextUnit();
+        void CreateTestUnit();
 
     }
 }

@@ -107,13 +107,13 @@ namespace Assets.Scripts
 
             for (var i = 0; i < _unitCountInLevel; i++)
             {
-                var un = _gameScope.ObjectPooler.PeekEnemy(i);
-                var ht = un.GetComponent<Unit>();
-                var k = ht.GetUnitEfficiency();
+                var enemy = _gameScope.ObjectPooler.PeekEnemy(i);
+                var unit = enemy.GetComponent<Unit>();
+                var efficiency = unit.GetUnitEfficiency();
 
                 float divisionFoef = GetDevisionFoef(i);
 
-                float prob = (1 / k) / divisionFoef;
+                float prob = (1 / efficiency) / divisionFoef;
                 _probabilitySum += prob;
 
                 if (i < _firstWaveUnitLimit)
@@ -121,7 +121,7 @@ namespace Assets.Scripts
                     _firstWaveProbabilitySum += prob;
                 }
                 _unitsByProbabilityRanges.Add(new Pair<float, UnitProbInfo>(_probabilitySum, new UnitProbInfo { UnitId = i, Probability = prob }));
-                _unitsEfficiencies.Add(i, k);
+                _unitsEfficiencies.Add(i, efficiency);
             }
 
             _pointBySec = _gameScope.GetLevels()[_gameLevel].GetComponent<Level>().LevelPointsInSec/23;
@@ -167,7 +167,7 @@ namespace Assets.Scripts
             _nextUnitId = GetUnitIdForCreating();
         }
 
-        public void CreateTextUnit()
+        public void CreateTestUnit()
         {
             var enemyGo = _gameScope.ObjectPooler.DequeueEnemy(0, _enemies[0]);
             _enemyUnits.Add(enemyGo.GetComponent<ITarget>());

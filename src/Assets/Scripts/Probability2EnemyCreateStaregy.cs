@@ -147,24 +147,24 @@ namespace Assets.Scripts
 
             for (var i = 0; i < _unitCountInLevel; i++)
             {
-                var un = _gameScope.ObjectPooler.PeekEnemy(i);
-                var unitLevel = un.transform.GetComponent<UnitLevel>();
+                var unit = _gameScope.ObjectPooler.PeekEnemy(i);
+                var unitLevel = unit.transform.GetComponent<UnitLevel>();
                 if (unitLevel != null && unitLevel.NotInFirstWave)
                 {
                     _unitsNotInFirstWave.Add(i);
                 }
-                var k = un.GetUnitEfficiency();
+                var efficiency = unit.GetUnitEfficiency();
 
                 float divisionFoef = GetDevisionFoef(i);
 
-                int f = _unitCountInLevel - 1;
-                f = f == 0 ? 1 : f;
-                float doubleN = levelInfo.GetFuncLength()/f * i;
-                float prob = (float)((1d / (2d * Math.Sqrt(2d * Math.PI))* Math.Pow(Math.E, -(Math.Pow(doubleN - levelInfo.GetFuncShift(), 2) / 2d * 2d)))*5d) * un.ProbabilityKoef;
+                int intervalCount = _unitCountInLevel - 1;
+                intervalCount = intervalCount == 0 ? 1 : intervalCount;
+                float doubleN = levelInfo.GetFuncLength()/intervalCount * i;
+                float prob = (float)((1d / (2d * Math.Sqrt(2d * Math.PI))* Math.Pow(Math.E, -(Math.Pow(doubleN - levelInfo.GetFuncShift(), 2) / 2d * 2d)))*5d) * unit.ProbabilityKoef;
                 _probabilitySum += prob;
 
                 _unitsByProbabilityRanges.Add(new Pair<float, UnitProbInfo>(_probabilitySum, new UnitProbInfo { UnitId = i, Probability = prob, StartProbability = prob }));
-                _unitsEfficiencies.Add(i, k);
+                _unitsEfficiencies.Add(i, efficiency);
             }
 
             _pointBySec = levelInfo.LevelPointInSec /23;
@@ -413,7 +413,7 @@ namespace Assets.Scripts
             return _unitsByProbabilityRanges.Last().First;
         }
 
-        public void CreateTextUnit()
+        public void CreateTestUnit()
         {
         }
 

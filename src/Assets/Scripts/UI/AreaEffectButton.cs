@@ -120,11 +120,11 @@ namespace Assets.Scripts.UI
 
             if (!_gameScope.WaiteFlag)
             {
-                var vRotater = Camera.main.GetComponent<ViewDrag>();
-                vRotater.AreaEffectAction = Action;
-                vRotater.HideBlockAction = HideBlockAction;
-                vRotater.AreaSelector = AreaSelector;
-                vRotater.FieldSize = _fieldHalf * 2;
+                var viewDrag = Camera.main.GetComponent<ViewDrag>();
+                viewDrag.AreaEffectAction = Action;
+                viewDrag.HideBlockAction = HideBlockAction;
+                viewDrag.AreaSelector = AreaSelector;
+                viewDrag.FieldSize = _fieldHalf * 2;
 
                 BlockImage.transform.gameObject.SetActive(true);
 
@@ -132,9 +132,9 @@ namespace Assets.Scripts.UI
             }
             else
             {
-                var vRotater = Camera.main.GetComponent<ViewDrag>();
-                vRotater.HideBlockAction?.Invoke();
-                vRotater.DestroyAreaSelector();
+                var viewDrag = Camera.main.GetComponent<ViewDrag>();
+                viewDrag.HideBlockAction?.Invoke();
+                viewDrag.DestroyAreaSelector();
             }
         }
 

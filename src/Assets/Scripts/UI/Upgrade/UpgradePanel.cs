@@ -214,7 +214,7 @@ namespace Assets.Scripts.UI.Upgrade
             Destroy(this.gameObject);
         }
 
-        private void InitUpgradePanelItem(GameObject panelItemModel, UpgradePanelItemModel upgradePanelItemModel,
+        private void InitUpgradePanelItem(GameObject upgradePanel, UpgradePanelItemModel upgradePanelItemModel,
             UnitUpgradeStrategyBase unitUpgradeStrategy, Unit unit)
         {
 
@@ -222,7 +222,7 @@ namespace Assets.Scripts.UI.Upgrade
             upgradePanelItemModel.SetUnit(unit);
             upgradePanelItemModel.UpdateUi();
 
-            var button = GameObjectHelper.GetChildByName(panelItemModel, "UpgradeButton").GetComponent<UpgradeStrategyButton>();
+            var button = GameObjectHelper.GetChildByName(upgradePanel, "UpgradeButton").GetComponent<UpgradeStrategyButton>();
             button.Unit = UnitPrefab;
             button.Strategy = unitUpgradeStrategy;
             button.SetUnitAction = upgradePanelItemModel.SetUnit;

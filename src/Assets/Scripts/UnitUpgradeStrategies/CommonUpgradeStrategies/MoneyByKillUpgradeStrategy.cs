@@ -21,9 +21,9 @@ namespace Assets.Scripts.UnitUpgradeStrategies.CommonUpgradeStrategies
       return CalcValue(StaticParams.MoneyByKillKoef, level);
     }
 
-    private static float CalcValue(float moneyByKillLevel, int level)
+    private static float CalcValue(float moneyByKillKoef, int level)
     {
-      return moneyByKillLevel + level * 0.11f;
+      return moneyByKillKoef + level * 0.11f;
     }
 
     public override float GetNextValue()
